@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using RenviTro.Models;
+
+namespace RenviTro.Repositories
+{
+    public interface ISearchResultRepository
+    {
+        Task<RepositoryResult<OrderSearchResult>> OrderSearch(SearchFilter Parameters);
+    }
+}

@@ -1,0 +1,51 @@
+using RenviTro.Models;
+using StaffingDTO.Common;
+using System;
+using System.Threading.Tasks;
+
+namespace RenviTro.Services
+{
+    public interface ISecureSettingsService
+    {
+        /// <summary>
+        /// Async, unlike the setters in ISettingsService, and it returns defaultValue when nothing
+        /// is stored under key.
+        /// </summary>
+        Task<string> GetValue(string key, string defaultValue);
+        Task SetValue(string key, string value);
+        void DeleteKey(string key);
+        string Password { get; set; }
+        void DeleteAllSecureSettings();
+    }
+
+    /// <summary>
+    /// Plain app settings. LoginToken and LogonUserApiIdentity sit here beside the secure store
+    /// above.
+    /// </summary>
+    public interface ISettingsService
+    {
+        string LoginToken { get; set; }
+        string LoginUserName { get; set; }
+        string FirstName { get; set; }
+        string LastName { get; set; }
+        bool RememberMe { get; set; }
+        bool IsEmailVerified { get; set; }
+        string PushToken { get; set; }
+        void ClearSettings();
+        void ClearLoginUserName();
+        bool IsFirstTimeRunningApp { get; set; }
+        ProfileCreationStepStatus LastCompletedProfileCreationStep { get; set; }
+        void RemoveLastCompletedProfileStep();
+        /// <summary>
+        /// The JSON form that ILayoutPersistence saves.
+        /// </summary>
+        string LayoutPersistJson { get; set; }
+        ApiIdentity LogonUserApiIdentity { get; set; }
+        DateTime? TokenCreatedOnDateTime { get; set; }
+        /// <summary>
+        /// Works from TokenCreatedOnDateTime, which is nullable, so a token with no recorded
+        /// creation time has to be dealt with too.
+        /// </summary>
+        bool UserAuthTokenIsExpired();
+    }
+}

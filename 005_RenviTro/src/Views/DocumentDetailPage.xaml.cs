@@ -1,0 +1,18 @@
+using Favorite.Platform.Controls;
+using RenviTro.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace RenviTro.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DocumentDetailPage : ContentPage
+    {
+        public DocumentDetailPage()
+        {
+            // Builds the page from its XAML; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}
