@@ -10,5 +10,8 @@ namespace Favorite.Platform.Dtos
         Search,
         Messaging,
         Documents,
+        NewMessage,
+        NewShiftAdded,
+        NewDocumentCredentialRequest,
     }
 }

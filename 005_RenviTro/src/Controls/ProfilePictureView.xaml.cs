@@ -12,7 +12,6 @@ using Prism.AppModel;
 
 using RenviTro.Services;
 using RenviTro.ViewModels;
-using RenviTro.Interfaces;
 using Xamarin.Essentials;
 using Rg.Plugins.Popup.Services;
 using FFImageLoading;

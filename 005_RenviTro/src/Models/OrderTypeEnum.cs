@@ -7,6 +7,12 @@ namespace RenviTro.Models
     {
         PerDiem = 1,
         Contract = 2,
-        DirectHire = 3
+        DirectHire = 3,
+        /// <summary>
+        /// Not order types of their own: these two name the per diem searches that show open
+        /// shifts and the matches of a newly added availability.
+        /// </summary>
+        OPENSHIFTS = 4,
+        AvailabilityStartTime = 5
     }
 }

@@ -93,7 +93,7 @@ namespace RenviTro.Models
             WinningClassID = schedule.WinningClassID;
             ClockIn = schedule.ClockIn;
             ClockInDistance = schedule.ClockInDistance;
-            ClockOut = schedule.ClockIn;
+            ClockOut = schedule.ClockOut;
         }
         public Schedule() { }
 

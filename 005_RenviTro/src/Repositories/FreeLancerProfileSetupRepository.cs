@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using RenviTro.Dtos;
 using RenviTro.Models;
-using RenviTro.Models.CommonSignUp;
 using RenviTro.Services;
 
 namespace RenviTro.Repositories

@@ -11,6 +11,6 @@ namespace RenviTro.Repositories
         /// <summary>
         /// Pass refreshData as true to force a fresh fetch instead of reusing cached disclosures.
         /// </summary>
-        Task<RepositoryResult<Disclosures>> GetDisclosuresAsync(bool refreshData = false);
+        Task<RepositoryResult<Disclosures>> GetDisclosuresAsync(bool forceRefresh = false);
     }
 }

@@ -56,7 +56,7 @@ namespace RenviTro.Repositories
             {
                 // The logged exception keeps the real cause, while the caller only sees the
                 // generic text below.
-                ErrorService.BuildAndLogError(e, "MessagingRepository.GetContactsAsync", ErrorType: ErrorType.Error);
+                ErrorService.BuildAndLogError(e, "MessagingRepository.GetContactsAsync", errorType: ErrorType.Error);
                 repoResult.ErrorMsg = "Failed to retrieve contacts.";
                 repoResult.Status = RepositoryResultStatus.Failure;
                 // Data is cleared on every failure so callers never read a stale or partial value
@@ -96,7 +96,7 @@ namespace RenviTro.Repositories
             {
                 // The log tag and message here name message groups, not conversations, so search
                 // logs by that name.
-                ErrorService.BuildAndLogError(e, "MessagingRepository.GetMessageGroupsAsync", ErrorType: ErrorType.Error);
+                ErrorService.BuildAndLogError(e, "MessagingRepository.GetMessageGroupsAsync", errorType: ErrorType.Error);
                 repoResult.ErrorMsg = "Failed to retrieve message groups.";
                 repoResult.Status = RepositoryResultStatus.Failure;
                 repoResult.Data = null;
@@ -134,7 +134,7 @@ namespace RenviTro.Repositories
             }
             catch (Exception e)
             {
-                ErrorService.BuildAndLogError(e, "MessagingRepository.GetMessagesForThreadAsync", ErrorType: ErrorType.Error);
+                ErrorService.BuildAndLogError(e, "MessagingRepository.GetMessagesForThreadAsync", errorType: ErrorType.Error);
                 repoResult.ErrorMsg = "Failed to retrieve messages for thread.";
                 repoResult.Status = RepositoryResultStatus.Failure;
                 repoResult.Data = null;
@@ -176,7 +176,7 @@ namespace RenviTro.Repositories
             }
             catch (Exception e)
             {
-                ErrorService.BuildAndLogError(e, "MessagingRepository.GetUnreadMessageCountAsync", ErrorType: ErrorType.Error);
+                ErrorService.BuildAndLogError(e, "MessagingRepository.GetUnreadMessageCountAsync", errorType: ErrorType.Error);
                 repoResult.ErrorMsg = "Failed to get unread message count.";
                 repoResult.Status = RepositoryResultStatus.Failure;
                 repoResult.Data = 0;
@@ -212,7 +212,7 @@ namespace RenviTro.Repositories
             }
             catch (Exception e)
             {
-                ErrorService.BuildAndLogError(e, "MessagingRepository.MarkMessagesAsync", ErrorType: ErrorType.Error);
+                ErrorService.BuildAndLogError(e, "MessagingRepository.MarkMessagesAsync", errorType: ErrorType.Error);
                 repoResult.ErrorMsg = "Failed to mark messages.";
                 repoResult.Status = RepositoryResultStatus.Failure;
                 repoResult.Data = false;
@@ -251,7 +251,7 @@ namespace RenviTro.Repositories
             }
             catch (Exception e)
             {
-                ErrorService.BuildAndLogError(e, "MessagingRepository.SendMessageAsync", ErrorType: ErrorType.Error);
+                ErrorService.BuildAndLogError(e, "MessagingRepository.SendMessageAsync", errorType: ErrorType.Error);
                 repoResult.ErrorMsg = "Failed to send message.";
                 // Data stays at its default here because it is never assigned on this path.
                 repoResult.Status = RepositoryResultStatus.Failure;

@@ -1,7 +1,6 @@
 using RenviTro.Dtos;
 using RenviTro.Enums;
 using RenviTro.Extensions;
-using RenviTro.Factory;
 using RenviTro.Models;
 using RenviTro.Services;
 using StaffingDTO.Common;
@@ -1081,7 +1080,7 @@ namespace RenviTro.Repositories
                         // The null-conditional reads are needed because this branch is also taken
                         // when the service returned no object at all. In that case a null message
                         // and a null reference number are passed to the error service for logging.
-                        results.ErrorMsg = ErrorService.BuildAndLogError(apiResult?.ErrorMsg, $"{nameof(ProfileRepository)}:{methodname}", apiResult?.ErrorReferenceNumber);
+                        results.ErrorMsg = ErrorService.BuildAndLogError(apiResult?.ErrorMsg, $"{nameof(ProfileRepository)}:{methodname}", apiResult?.ErrorReferenceNumber ?? 0);
                         results.Status = RepositoryResultStatus.Failure;
                         results.Data = default(T);
                         return results;

@@ -41,7 +41,7 @@ namespace RenviTro.Repositories
             {
                 case (int)OrderTypeEnum.PerDiem:
                     return await PerDiemOrderSearch(Parameters);
-                case (int)OrderTypeEnum.ContractSearch:
+                case (int)OrderTypeEnum.Contract:
                     return await ContractOrderSearch(Parameters);
                 case (int)OrderTypeEnum.DirectHire:
                     return await DirectHireOrderSearch(Parameters);
@@ -83,7 +83,7 @@ namespace RenviTro.Repositories
                             // matches are still kept with a null availability id.
                             if (a.AvailabilityId != null)
                             {
-                                results.Data.Availabilities.Add(new Availability(availabilityId: a.AvailabilityId, startDateTime: a.StartDateTime, endDateTime: a.EndDateTime, negativeInd: a.NegativeInd, note: a.Note,allDayInd: a.AllDayInd.GetValueOrDefault()));
+                                results.Data.Availabilities.Add(new Availability(id: a.AvailabilityId, startDateTime: a.StartDateTime, endDateTime: a.EndDateTime, isNegative: a.NegativeInd, note: a.Note,isAllDay: a.AllDayInd.GetValueOrDefault(), matches: new List<Match>()));
                             }
                             // Each match carries the AvailabilityId of its group so it can be tied
                             // back to the availability added above.

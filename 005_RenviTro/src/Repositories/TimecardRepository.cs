@@ -292,7 +292,7 @@ namespace RenviTro.Repositories
                 }
 
                 // Successfully connected to the timecard endpoint, but it wasn't successful. Show the error message from the server.
-                if (syncResult.Data == SyncResult.ErrorFromServer)
+                if (syncResult.Data == SyncResult.Offline)
                 {
                     // ErrorFromServer leaves the timecard stored locally, so it is reported as
                     // Cached rather than Failure.

@@ -62,15 +62,15 @@ namespace RenviTro.Services
             return (await Database.Table<TimecardCacheWrapper>().FirstOrDefaultAsync())?.GetItem();
         }
 
-        public async Task<Timecard> GetTimecardAsync(int timecardId)
+        public async Task<Timecard> GetTimecardAsync(int scheduleId)
         {
             var cachedSchedule = await GetTimecardsAsync();
-            return cachedSchedule.FirstOrDefault(t => t.TimeEntryId == timecardId);
+            return cachedSchedule.FirstOrDefault(t => t.ScheduleId == scheduleId);
         }
 
         public async Task<Timecard> SaveTimecardAsync(Timecard timecard)
         {
-            var existingTimecard = await GetTimecardAsync(timecard.TimeEntryId);
+            var existingTimecard = await GetTimecardAsync(timecard.ScheduleId);
 
             if (existingTimecard != null)
             {

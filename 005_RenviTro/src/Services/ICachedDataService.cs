@@ -17,7 +17,7 @@ namespace RenviTro.Services
         /// </summary>
         Task ClearSettingLogAndCache(ISettingsService settingsService, bool preservePendingTimecard = false, bool preserverSuperviorInfo = false, bool preservePendingClockIn = false);
         Task<List<Timecard>> GetTimecardsAsync();
-        Task<Timecard> GetTimecardAsync(int timecardId);
+        Task<Timecard> GetTimecardAsync(int scheduleId);
         Task<Timecard> SaveTimecardAsync(Timecard timecard);
         Task<bool> UpdateTimecardCacheAsync(List<Timecard> timecards);
         Task<bool> UpdatePendingTimecardsAsync(List<PendingTimecard> timecards);

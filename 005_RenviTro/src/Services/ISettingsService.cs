@@ -5,22 +5,9 @@ using System.Threading.Tasks;
 
 namespace RenviTro.Services
 {
-    public interface ISecureSettingsService
-    {
-        /// <summary>
-        /// Async, unlike the setters in ISettingsService, and it returns defaultValue when nothing
-        /// is stored under key.
-        /// </summary>
-        Task<string> GetValue(string key, string defaultValue);
-        Task SetValue(string key, string value);
-        void DeleteKey(string key);
-        string Password { get; set; }
-        void DeleteAllSecureSettings();
-    }
-
     /// <summary>
     /// Plain app settings. LoginToken and LogonUserApiIdentity sit here beside the secure store
-    /// above.
+    /// (ISecureSettingsService, in InternalPreferencesService.cs).
     /// </summary>
     public interface ISettingsService
     {

@@ -6,6 +6,10 @@ namespace RenviTro.Services
     public interface ISecureSettingsService
     {
         string Password { get; set; }
+        /// <summary>
+        /// Async, unlike the setters in ISettingsService, and it returns defaultValue when nothing
+        /// is stored under key.
+        /// </summary>
         Task<string> GetValue(string key, string defaultValue);
         Task SetValue(string key, string value);
         void DeleteKey(string key);

@@ -262,7 +262,7 @@ namespace RenviTro.Services
             {
                 try
                 {
-                    var expireCount = await ProfileRepository.GetMyProfileDocs(profileId: _profileId, includeVisitHistory: true);
+                    var expireCount = await ProfileRepository.GetMyProfileDocs(profileId: _profileId, includeExpireDocumentCount: true);
                     if (expireCount.Status == RepositoryResultStatus.Success && expireCount.Data != null)
                     {
                         // A failed or empty fetch leaves the previous count, which may still be

@@ -20,7 +20,7 @@ namespace RenviTro.TempleteSelectors
 
             // Only the three named enum values are mapped; any other value falls through to the
             // null return below.
-            switch (match.OrderTypeId)
+            switch ((OrderTypeEnum)match.OrderTypeId)
             {
                 case OrderTypeEnum.PerDiem:
                     return PerDiemTemplate;

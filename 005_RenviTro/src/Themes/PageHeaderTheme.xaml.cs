@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace RenviTro.Themes {
-  [XamlFilePath("Themes/PageHeaderTheme.xaml")]
   [XamlCompilation (XamlCompilationOptions.Compile)]
   public partial class PageHeaderTheme : ResourceDictionary {
     public PageHeaderTheme () {

@@ -192,5 +192,14 @@ namespace RenviTro.ViewModels
         {
             return Task.CompletedTask;
         }
+
+        /// <summary>
+        /// Called by a page when the user selects an item of its list; a view model that acts on
+        /// the selection overrides it.
+        /// </summary>
+        public virtual Task SelectItem(object item)
+        {
+            return Task.CompletedTask;
+        }
     }
 }

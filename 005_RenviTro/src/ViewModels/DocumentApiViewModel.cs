@@ -292,7 +292,7 @@ namespace RenviTro.ViewModels
             }
         }
 
-        internal async Task UploadFile(Platform.Dtos.FileDataDto thisFile)
+        internal async Task UploadFile(Favorite.Platform.Dtos.FileDataDto thisFile)
         {
             // The confirm text puts the file name on its own line.
             if (await DialogService.ConfirmAsync($"Do you want to upload this file for {IModel.Name} ?{Environment.NewLine}{thisFile.FileName}"))

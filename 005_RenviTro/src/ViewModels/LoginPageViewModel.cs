@@ -450,7 +450,7 @@ namespace RenviTro.ViewModels {
 			ResetAction(NavigationService.NavigationService, EventAggregator);
 
 			// Platform listeners subscribed to "DeleteCache" clear their own caches after logout.
-			MessagingCenter.Send<Platform.Events.ApplicationDataEvent>( Platform.Events.ApplicationDataEvent.Instance , "DeleteCache");
+			MessagingCenter.Send<Favorite.Platform.Events.ApplicationDataEvent>( Favorite.Platform.Events.ApplicationDataEvent.Instance , "DeleteCache");
 			return new ProgressResult(true);
 		}
 		#endregion

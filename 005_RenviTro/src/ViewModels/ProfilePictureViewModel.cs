@@ -50,7 +50,7 @@ namespace RenviTro.ViewModels
                 return new DelegateCommand(async () =>
                 {
                     var options = new[] { "Take a Photo", "Choose Photo", "View Photo" };
-                    var choice = await DialogService.ActionSheetAsync("Choose Profile Picture", "Cancel", null, options: options);
+                    var choice = await DialogService.ActionSheetAsync("Choose Profile Picture", "Cancel", null, buttons: options);
                     // Cancel or a dismissed sheet returns a value outside the options, and nothing
                     // happens.
                     if (options.Contains(choice))

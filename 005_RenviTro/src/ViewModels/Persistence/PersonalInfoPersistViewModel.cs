@@ -1,4 +1,3 @@
-using RenviTro.Events;
 using RenviTro.Models;
 using RenviTro.Services;
 using Prism.Events;

@@ -1,0 +1,7 @@
+namespace RenviTro.Dtos
+{
+    public class PerDiemSavedSearchGetterParent
+    {
+        public PerDiemFilterDto PerDiemSavedSearches { get; set; }
+    }
+}
