@@ -33,10 +33,13 @@ namespace RenviTro.Controls
 
 		static void OnIsVisibleChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			((IsVisibleToolbarItem)bindable).UpdateVisibility((bool)newValue);
+			// Done on the next turn of the main loop: the value often changes while the page is
+			// handing its binding context to its toolbar items, and the list can't change then.
+			var item = (IsVisibleToolbarItem)bindable;
+			Device.BeginInvokeOnMainThread(item.UpdateVisibility);
 		}
 
-		void UpdateVisibility(bool isVisible)
+		void UpdateVisibility()
 		{
 			if (_page == null)
 			{
@@ -44,7 +47,7 @@ namespace RenviTro.Controls
 			}
 
 			var items = _page.ToolbarItems;
-			if (isVisible)
+			if (IsVisible)
 			{
 				if (!items.Contains(this))
 				{
