@@ -18,10 +18,14 @@ using RenviTro;
 using RenviTro.Document;
 using RenviTro.Helpers;
 using RenviTro.Models;
+using RenviTro.Repositories;
 using RenviTro.Services;
+using RenviTro.Services.Interfaces;
 using RenviTro.ViewModels;
 using RenviTro.Views;
 using Favorite.BeldeRix.Extensions;
+using Favorite.BeldeRix.ViewModels;
+using Favorite.BeldeRix.Views;
 using IErrorService = RenviTro.Services.IErrorService;
 
 namespace Favorite.BeldeRix
@@ -84,7 +88,7 @@ namespace Favorite.BeldeRix
 			// offline early return.
 			if (_isProcessingNotification)
 			{
-				ErrorService.ForceAddMessageToLog("Multiple notifications being processed simultaneously. Only the first notification received will be processed.", "App:HandleNotificationOnStartup", ErrorType.Information);
+				ErrorService.ForceAddMessageToLog("Multiple notifications being processed simultaneously. Only the first notification received will be processed.", "App:HandleNotificationOnStartup", ErrorType.Info);
 				return;
 			}
 
@@ -332,12 +336,124 @@ namespace Favorite.BeldeRix
 					}
 				}
 
-				ErrorService.ForceAddMessageToLog(messageBuilder.ToString(), "App:HandleNotificationOnStartup", ErrorType.Information);
+				ErrorService.ForceAddMessageToLog(messageBuilder.ToString(), "App:HandleNotificationOnStartup", ErrorType.Info);
 			}
 			catch
 			{
 				// ignore any errors
 			}
+		}
+
+		#endregion
+
+		#region Registrations
+
+		protected override void RegisterTypes(IContainerRegistry containerRegistry)
+		{
+			// Configuration and the services the app keeps one of.
+			containerRegistry.RegisterSingleton<IAppConfigurationSettings, AppConfigurationSettings>();
+			containerRegistry.RegisterSingleton<IDocumentContainer, DocumentManagementContainer>();
+			containerRegistry.RegisterSingleton<IErrorService, ErrorService>();
+			containerRegistry.RegisterSingleton<ICachedDataService, CachedDataService>();
+			containerRegistry.RegisterSingleton<IUserInstanceService, UserInstanceService>();
+			containerRegistry.RegisterSingleton<ILayoutPersistence, LayoutPersistence>();
+			containerRegistry.RegisterSingleton<ISettingsService, SettingsService>();
+			containerRegistry.RegisterSingleton<ISecureSettingsService, SecureSettingsService>();
+			containerRegistry.RegisterSingleton<ILocalProfileService, LocalProfileService>();
+			containerRegistry.RegisterSingleton<IConnectivityService, ConnectivityService>();
+			containerRegistry.RegisterSingleton<IDeviceInfoService, DeviceInfoService>();
+			containerRegistry.RegisterSingleton<IDialogService, AcrDialogService>();
+			containerRegistry.RegisterSingleton<IMetadataBuilderService, MetadataBuilderService>();
+			containerRegistry.RegisterSingleton<IActivitiesService, ActivitiesService>();
+			containerRegistry.RegisterSingleton<ITimecardLogoImageGetter, TimecardLogoImageGetter>();
+			containerRegistry.Register<ICommonNavigation, BeldeRixCommonNavigation>();
+
+			// API services.
+			containerRegistry.RegisterSingleton<ILoginService, LoginService>();
+			containerRegistry.RegisterSingleton<IApplicationSettingService, ApplicationSettingService>();
+			containerRegistry.RegisterSingleton<IAvailabilityService, AvailabilityService>();
+			containerRegistry.RegisterSingleton<IDisclosureService, DisclosureService>();
+			containerRegistry.RegisterSingleton<ILookupService, LookupService>();
+			containerRegistry.RegisterSingleton<IMessagingService, MessagingService>();
+			containerRegistry.RegisterSingleton<IOptionSettingService, OptionSettingService>();
+			containerRegistry.RegisterSingleton<IOrderService, OrderService>();
+			containerRegistry.RegisterSingleton<IProfileService, ProfileService>();
+			containerRegistry.RegisterSingleton<IScheduleService, ScheduleService>();
+			containerRegistry.RegisterSingleton<ITimecardService, TimecardService>();
+			containerRegistry.RegisterSingleton<ICityService, CityService>();
+			// ScheduleRepository takes the concrete clock-in and clock-out services.
+			containerRegistry.RegisterSingleton<ClockInService>();
+			containerRegistry.RegisterSingleton<ClockOutService>();
+
+			// Repositories.
+			containerRegistry.RegisterSingleton<IAvailabilityRepository, AvailabilityRepository>();
+			containerRegistry.RegisterSingleton<IScheduleRepository, ScheduleRepository>();
+			containerRegistry.RegisterSingleton<ITimecardRepository, TimecardRepository>();
+			containerRegistry.RegisterSingleton<IDisclosureRepository, DisclosureRepository>();
+			containerRegistry.RegisterSingleton<ILookupRepository, LookupRepository>();
+			containerRegistry.RegisterSingleton<IMessagingRepository, MessagingRepository>();
+			containerRegistry.RegisterSingleton<IOptionSettingRepository, OptionSettingRepository>();
+			containerRegistry.RegisterSingleton<IOrderRepository, OrderRepository>();
+			containerRegistry.RegisterSingleton<IProfileRepository, ProfileRepository>();
+			containerRegistry.RegisterSingleton<IProfileSettingsRepository, ProfileSettingsRepository>();
+			containerRegistry.RegisterSingleton<IUserRepository, UserRepository>();
+			containerRegistry.RegisterSingleton<ISearchResultRepository, SearchResultRepository>();
+			containerRegistry.RegisterSingleton<ICityRepository, CityRepository>();
+
+			// Pages, under the names the code navigates by.
+			containerRegistry.RegisterForNavigation<RootNavigationPage>();
+			containerRegistry.RegisterForNavigation<SplashPage, SplashPageViewModel>();
+			containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
+			containerRegistry.RegisterForNavigation<LoginHelpPage, LoginHelpPageViewModel>();
+			containerRegistry.RegisterForNavigation<PasswordResetPopupPage, PasswordResetPopupPageViewModel>();
+			containerRegistry.RegisterForNavigation<PasswordChange, PasswordChangeViewModel>();
+			containerRegistry.RegisterForNavigation<LoggingPage, LoggingPageViewModel>();
+			containerRegistry.RegisterForNavigation<HomeTabbedPage, HomeTabbedPageViewModel>();
+			containerRegistry.RegisterForNavigation<PreferencePage, MainPageViewModel>();
+			containerRegistry.RegisterForNavigation<SettingsPage, SettingsPageViewModel>();
+			containerRegistry.RegisterForNavigation<AttributionsPage, AttributionsPageViewModel>();
+
+			// Pages of the other screens (calendar, timecards, messages, documents, pay, jobs).
+			// issue 12: calendar, availability, shifts
+			containerRegistry.RegisterForNavigation<CalendarPage, CalendarPageViewModel>();
+			containerRegistry.RegisterForNavigation<TraditionalCalendarPage, TraditionalCalendarPageViewModel>();
+			containerRegistry.RegisterForNavigation<AddAvailabilityPage, AddAvailabilityPageViewModel>();
+			containerRegistry.RegisterForNavigation<AddShiftPage, AddShiftPageViewModel>();
+			containerRegistry.RegisterForNavigation<ContractSchedulesPage, ContractSchedulesPageViewModel>();
+			// issue 13: timecards
+			containerRegistry.RegisterForNavigation<EditTimecardPage, EditTimecardPageViewModel>();
+			containerRegistry.RegisterForNavigation<MealBreakPage, MealBreakPageViewModel>();
+			containerRegistry.RegisterForNavigation<TimecardReviewPage, TimecardReviewPageViewModel>();
+			containerRegistry.RegisterForNavigation<DisclosurePage, DisclosurePageViewModel>();
+			containerRegistry.RegisterForNavigation<ProfileSignaturePage, ProfileSignaturePageViewModel>();
+			containerRegistry.RegisterForNavigation<RequestTimecardApproval, RequestTimecardApprovalViewModel>();
+			containerRegistry.RegisterForNavigation<SignaturePage, SignaturePageViewModel>();
+			// issue 17: pay history, W-4, direct deposit
+			containerRegistry.RegisterForNavigation<PayHistoryPage, PayHistoryPageViewModel>();
+			containerRegistry.RegisterForNavigation<PayHistoryDetailPage, PayHistoryDetailPageViewModel>();
+			containerRegistry.RegisterForNavigation<FederalW4InformationPage, FederalW4InformationPageViewModel>();
+			containerRegistry.RegisterForNavigation<FederalW4InformationEditPage, FederalW4InformationEditPageViewModel>();
+			containerRegistry.RegisterForNavigation<PaymentBankingElectionPage, PaymentBankingElectionPageViewModel>();
+			containerRegistry.RegisterForNavigation<PaymentBankingElectionEditPage, PaymentBankingElectionEditPageViewModel>();
+			// issue 16: documents and credentials
+			containerRegistry.RegisterForNavigation<DocumentCredential, DocumentCredentialViewModel>();
+			containerRegistry.RegisterForNavigation<DocumentDetailPage, DocumentDetailPageViewModel>();
+			containerRegistry.RegisterForNavigation<DocumentRecognitionPage, DocumentRecognitionPageViewModel>();
+			// issue 14: jobs search, matching and saved searches
+			containerRegistry.RegisterForNavigation<AssignmentsPage, AssignmentsPageViewModel>();
+			containerRegistry.RegisterForNavigation<SearchCriteriaPage, SearchCriteriaPageViewModel>();
+			containerRegistry.RegisterForNavigation<SearchResultPage, SearchResultPageViewModel>();
+			containerRegistry.RegisterForNavigation<SortMenuPopupPage, SortMenuPopupPageViewModel>();
+			containerRegistry.RegisterForNavigation<ConfirmMatchesPage, ConfirmMatchesPageViewModel>();
+			containerRegistry.RegisterForNavigation<MatchingResultsPage, MatchingResultsPageViewModel>();
+			containerRegistry.RegisterForNavigation<SavedSearchDeletePage, SavedSearchDeletePageViewModel>();
+			containerRegistry.RegisterForNavigation<SelectionListPage, SelectionListPageViewModel>();
+			containerRegistry.RegisterForNavigation<CitySearchPage, CitySearchPageViewModel>();
+			containerRegistry.RegisterForNavigation<ClientDetailsPopupPage, ClientDetailsPopupViewModel>();
+			// issue 15: messages and contacts
+			containerRegistry.RegisterForNavigation<MessagingPage, MessagingViewModel>();
+			containerRegistry.RegisterForNavigation<MessageThreadPage, MessageThreadViewModel>();
+			containerRegistry.RegisterForNavigation<ContactsPage, ContactsViewModel>();
 		}
 
 		#endregion

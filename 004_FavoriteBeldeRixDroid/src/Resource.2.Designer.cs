@@ -6,7 +6,6 @@ namespace Favorite.BeldeRix.Droid {
 	/// <summary>
 	///  Resource Files
 	/// </summary>
-	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
 	public partial class Resource {
 		/// <summary>
 		///  Attributes

@@ -8,5 +8,18 @@ namespace Favorite.BeldeRix.Droid {
         static Resource() {
             global::Android.Runtime.ResourceIdManager.UpdateIdValues();
         }
+
+        public partial class Drawable {
+            
+            // aapt resource value: 0x7f080000
+            public const int icon = 2131230720;
+            
+            static Drawable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {
+            }
+        }
     }
 }

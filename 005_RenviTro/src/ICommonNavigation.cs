@@ -37,7 +37,7 @@ namespace RenviTro
 		/// fromRoot defaults to false, so navigation is relative unless the caller asks for a start
 		/// from the root.
 		/// </summary>
-		Task NavigateToThisPage(string PageName, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool fromRoot = false);
+		Task NavigateToThisPage(string PageName, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool fromRoot = false, bool isRemoveInBackStack = false, bool needRefreshPrevPage = false);
 
 		Task NavigateToSearchResultPage(NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool fromRoot = false);
 

@@ -82,33 +82,13 @@ namespace StaffingApiServer
             // A file for a document; an unknown reference id starts a new document of the type
             // named by NewDocumentFile.Code.
             app.MapPost(docs + "documents/{referenceId:int}/files", async (HttpContext ctx, int pid, int referenceId) =>
-            {
-                if (pid != ctx.Pid()) return Forbidden();
-                var (files, fields) = await ReadMultipart(ctx);
-                if (files.Count == 0) return Reply.Error(400, "No file was uploaded.");
-                if (CheckFiles(s, files) is { } bad) return bad;
-                var info = fields.TryGetValue("NewDocumentFile", out var json) ? JsonNode.Parse(json) : new JsonObject();
-                var doc = s.Find("Documents", "ReferenceId", referenceId);
-                var type = DocType(s, info.Str("Code") ?? doc?.Str("Code"));
-                if (type == null) return Reply.Error(400, "The document type was not found.");
-                DateTime? expires = info.Date("ExpirationDate") ?? doc?.Date("ExpirationDate"), completed = info.Date("CompletionDate") ?? doc?.Date("CompletionDate");
-                if (type.Bool("RequiresExpirationDate") == true && expires == null) return Reply.Error(400, $"{type.Str("Name")} needs an expiration date.");
-                if (type.Bool("RequiresCompletionDate") == true && completed == null) return Reply.Error(400, $"{type.Str("Name")} needs a completion date.");
-                if (doc == null)
-                {
-                    doc = new JsonObject { ["ReferenceId"] = s.NextId(), ["Code"] = type.Str("Code"), ["Files"] = new JsonArray() };
-                    s.A("Documents").Add(doc);
-                }
-                doc["ExpirationDate"] = expires is { } e ? Store.Local(e.Date) : null;
-                doc["CompletionDate"] = completed is { } d ? Store.Local(d.Date) : null;
-                doc["Description"] = info.Str("Description") ?? doc.Str("Description");
-                doc["State"] = info.Str("State") ?? doc.Str("State");
-                doc["LicenseNumber"] = info.Str("LicenseNumber") ?? doc.Str("LicenseNumber");
-                doc["IsVerified"] = false;
-                var added = files.Select(f => StoreFile(s, f.Name, f.Bytes)).ToList();
-                foreach (var f in added) ((JsonArray)doc["Files"]).Add(f);
-                return Reply.Json(new JsonObject { ["Files"] = added.Select(f => FileDto(s, f, doc)).Arr() });
-            });
+                pid != ctx.Pid() ? Forbidden() : await AddFiles(s, ctx, s.Find("Documents", "ReferenceId", referenceId), "NewDocumentFile",
+                    (doc, added) => Reply.Json(new JsonObject { ["Files"] = added.Select(f => FileDto(s, f, doc)).Arr() })));
+
+            // A new document with its files, described by the NewDocument field (type, dates, state
+            // and licence number); answers the stored document.
+            app.MapPost(docs + "documents", async (HttpContext ctx, int pid) =>
+                pid != ctx.Pid() ? Forbidden() : await AddFiles(s, ctx, null, "NewDocument", (doc, added) => Reply.Json(CredentialDto(s, doc))));
 
             app.MapPost(docs + "resumes", async (HttpContext ctx, int pid) =>
             {
@@ -226,6 +206,35 @@ namespace StaffingApiServer
                 return Reply.Json(s.All("PayStubs").Where(p => p.Date("PaymentDate") >= from && p.Date("PaymentDate") <= to)
                     .OrderByDescending(p => p.Date("PaymentDate")).Select(p => PayStub(s, p)).Arr());
             });
+        }
+
+        /// <summary>Stores the uploaded files in <paramref name="doc"/>, or in a new document when it is
+        /// null, with the type and dates given in the JSON form field <paramref name="infoField"/>.</summary>
+        static async Task<IResult> AddFiles(Store s, HttpContext ctx, JsonObject doc, string infoField, Func<JsonObject, List<JsonObject>, IResult> reply)
+        {
+            var (files, fields) = await ReadMultipart(ctx);
+            if (files.Count == 0) return Reply.Error(400, "No file was uploaded.");
+            if (CheckFiles(s, files) is { } bad) return bad;
+            var info = fields.TryGetValue(infoField, out var json) ? JsonNode.Parse(json) : new JsonObject();
+            var type = DocType(s, info.Str("Code") ?? doc?.Str("Code"));
+            if (type == null) return Reply.Error(400, "The document type was not found.");
+            DateTime? expires = info.Date("ExpirationDate") ?? doc?.Date("ExpirationDate"), completed = info.Date("CompletionDate") ?? doc?.Date("CompletionDate");
+            if (type.Bool("RequiresExpirationDate") == true && expires == null) return Reply.Error(400, $"{type.Str("Name")} needs an expiration date.");
+            if (type.Bool("RequiresCompletionDate") == true && completed == null) return Reply.Error(400, $"{type.Str("Name")} needs a completion date.");
+            if (doc == null)
+            {
+                doc = new JsonObject { ["ReferenceId"] = s.NextId(), ["Code"] = type.Str("Code"), ["Files"] = new JsonArray() };
+                s.A("Documents").Add(doc);
+            }
+            doc["ExpirationDate"] = expires is { } e ? Store.Local(e.Date) : null;
+            doc["CompletionDate"] = completed is { } d ? Store.Local(d.Date) : null;
+            doc["Description"] = info.Str("Description") ?? doc.Str("Description");
+            doc["State"] = info.Str("State") ?? doc.Str("State");
+            doc["LicenseNumber"] = info.Str("LicenseNumber") ?? doc.Str("LicenseNumber");
+            doc["IsVerified"] = false;
+            var added = files.Select(f => StoreFile(s, f.Name, f.Bytes)).ToList();
+            foreach (var f in added) ((JsonArray)doc["Files"]).Add(f);
+            return reply(doc, added);
         }
 
         static IResult Forbidden() => Reply.Error(403, "That profile is not yours.");

@@ -71,9 +71,9 @@ namespace Favorite.BeldeRix.Extensions
         /// fromRoot sits last here but second in the extension's parameter list, so arguments are
         /// reordered on the way through.
         /// </summary>
-        public async Task NavigateToThisPage(string PageName, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool fromRoot = false)
+        public async Task NavigateToThisPage(string PageName, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool fromRoot = false, bool isRemoveInBackStack = false, bool needRefreshPrevPage = false)
         {
-            await NavigationService.NavigateToThisPage(PageName, fromRoot, parameters, useModalNavigation, animated);
+            await NavigationService.NavigateToThisPage(PageName, fromRoot, parameters, useModalNavigation, animated, isRemoveInBackStack);
         }
 
         public async Task NavigateToSearchResultPage(NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool fromRoot = false)
@@ -90,7 +90,7 @@ namespace Favorite.BeldeRix.Extensions
         {
             // The root-page check is called as a static method with the class named in full,
             // because this namespace declares its own NavigationServiceExtensions class.
-            if (Xamarin.NavigationServiceExtensions.GetRootPage(NavigationService).Equals("HomeTabbedPage"))
+            if (RenviTro.NavigationServiceExtensions.GetRootPage(NavigationService).Equals("HomeTabbedPage"))
             {
                 // Going back to the existing root passes none of the supplied parameters, so they
                 // reach the page only when the tabbed page has to be rebuilt.
@@ -106,7 +106,7 @@ namespace Favorite.BeldeRix.Extensions
         {
             // Same routing as NavigateAfterMatchedToOrders: return to an existing tabbed root
             // without parameters, otherwise navigate to it.
-            if (Xamarin.NavigationServiceExtensions.GetRootPage(NavigationService).Equals("HomeTabbedPage"))
+            if (RenviTro.NavigationServiceExtensions.GetRootPage(NavigationService).Equals("HomeTabbedPage"))
             {
                 await NavigationService.GoBackToRootAsync();
             }

@@ -10,7 +10,7 @@ namespace Favorite.BeldeRix.Extensions
 {
     public static class NavigationServiceExtensions
     {
-        public static Task NavigateToCalendarPage(this INavigationService navigationService, bool forceRefresh = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToCalendarPage(this INavigationService navigationService, bool forceRefresh = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool isRootPage = false)
         {
             var rootPath = navigationService.GetRootPath();
             var path = $"{rootPath}HomeTabbedPage?selectedTab=CalendarPage";
@@ -69,14 +69,14 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate(path, fromRoot, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToTraditionalCalendarPage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToTraditionalCalendarPage(this INavigationService navigationService, bool passwordRequired = false, NavigationParameters parameters = null, bool ignoreCheckConnection = false, bool fromRoot = false, bool? useModalNavigation = null, bool animated = true)
         {
             var path = $"TraditionalCalendarPage";
 
             return navigationService.Navigate(path, fromRoot, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToContractSchedulesPage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToContractSchedulesPage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool passwordRequired = false, bool ignoreCheckConnection = false)
         {
             var path = $"ContractSchedulesPage";
 
@@ -84,11 +84,11 @@ namespace Favorite.BeldeRix.Extensions
         }
 
 
-        public static Task NavigateToAddAvailabilityPage(this INavigationService navigationService, CalendarPageItemViewModel calendarItemViewModel = null,  bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToAddAvailabilityPage(this INavigationService navigationService, CalendarPageItemViewModel calendarItemViewModel = null,  bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool passwordRequired = false, NavigationParameters navParams = null, bool ignoreCheckConnection = false)
         {
             // Reusing the caller's object means a CalendarItem key already present in it makes the
             // Add below fail.
-            parameters ??= new NavigationParameters();
+            parameters ??= navParams ?? new NavigationParameters();
 
             if (calendarItemViewModel != null)
             {
@@ -98,7 +98,7 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate("AddAvailabilityPage", fromRoot, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToCompletedShiftPage(this INavigationService navigationService, CalendarPageItemViewModel calendarItemViewModel = null,  bool fromRoot = false, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToCompletedShiftPage(this INavigationService navigationService, CalendarPageItemViewModel calendarItemViewModel = null,  bool fromRoot = false, bool? useModalNavigation = null, bool animated = true, bool passwordRequired = false, bool ignoreCheckConnection = false)
         {
             // A fresh parameters object is always built here, so callers cannot pass extra values
             // to this page.
@@ -114,7 +114,7 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate("AddShiftPage", fromRoot, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToMessagePage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToMessagePage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool passwordRequired = false, bool ignoreCheckConnection = false)
         {
             parameters = parameters ?? new NavigationParameters();
             parameters.Add("NavigationBarIsVisible", true);
@@ -124,8 +124,9 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate(path, fromRoot, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToDocumentCredentialPage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool isDeepLink = false)
+        public static Task NavigateToDocumentCredentialPage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool isDeepLink = false, bool isRootPage = false, bool highlightMessage = false)
         {
+            fromRoot |= isRootPage;
             if (parameters is null)
             {
                 parameters = new NavigationParameters();
@@ -148,8 +149,9 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate(path, fromRoot, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToSearchResultPage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToSearchResultPage(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool isRootPage = false)
         {
+            fromRoot |= isRootPage;
             var path = fromRoot
                 ? $"HomeTabbedPage?selectedTab=CalendarPage/SearchResultPage"
                 : $"SearchResultPage";
@@ -177,7 +179,7 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate(path, fromRoot, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToLogin(this INavigationService navigationService, bool logout, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToLogin(this INavigationService navigationService, bool logout = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool isRootPage = false)
         {
             var path = "LoginPage";
 
@@ -203,7 +205,7 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate(path, false, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToEditTimeCard(this INavigationService navigationService, Timecard timecard, NurseInformation nurseInformation = null, List<Worksite> worksites = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToEditTimeCard(this INavigationService navigationService, Timecard timecard, NurseInformation nurseInformation = null, List<Worksite> worksites = null, bool? useModalNavigation = null, bool animated = true, bool ignoreCheckConnection = false)
         {
             var path = $"EditTimecardPage";
 
@@ -237,7 +239,7 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.NavigateByNameAsync(path, parameters, useModalNavigation, animated);
         }
         
-        public static Task NavigateToTimecardReview(this INavigationService navigationService, Timecard timecard, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToTimecardReview(this INavigationService navigationService, Timecard timecard, bool? useModalNavigation = null, bool animated = true, bool ignoreCheckConnection = false)
         {
             var path = $"TimecardReviewPage";
 
@@ -253,7 +255,7 @@ namespace Favorite.BeldeRix.Extensions
         /// Shares the review page with NavigateToTimecardReview; ShowAsAssignedShift switches it to
         /// the assigned-shift view.
         /// </summary>
-        public static Task NavigateToAssignedShiftPage(this INavigationService navigationService, Timecard timecard, bool? useModalNavigation = null, bool animated = true, string WinnerAreaClassCode = null)
+        public static Task NavigateToAssignedShiftPage(this INavigationService navigationService, Timecard timecard, bool? useModalNavigation = null, bool animated = true, string winnerAreaClassCode = null, bool ignoreCheckConnection = false)
         {
             var path = $"TimecardReviewPage";
 
@@ -264,9 +266,9 @@ namespace Favorite.BeldeRix.Extensions
             };
 
             // Blank or whitespace codes are left out rather than sent as empty strings.
-            if (!string.IsNullOrWhiteSpace(WinnerAreaClassCode))
+            if (!string.IsNullOrWhiteSpace(winnerAreaClassCode))
             {
-                parameters.Add("WinnerAreaClassCode", WinnerAreaClassCode);
+                parameters.Add("WinnerAreaClassCode", winnerAreaClassCode);
             }
 
             return navigationService.NavigateByNameAsync(path, parameters, useModalNavigation, animated);
@@ -353,8 +355,9 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate(path, fromRoot, parameters, useModalNavigation, animated);
         }
 
-        public static Task NavigateToMessageThreadPage(this INavigationService navigationService, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool removePreviousPage = false, bool isDeepLink = false)
+        public static Task NavigateToMessageThreadPage(this INavigationService navigationService, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool removePreviousPage = false, bool isDeepLink = false, bool isRootPage = false)
         {
+            isDeepLink |= isRootPage;
             // A deep link opens the messaging page first so the thread has a page to go back to,
             // and the deep-link flag also makes the navigation start from the root.
             var path = isDeepLink ? $"MessagingPage/MessageThreadPage" : $"MessageThreadPage";
@@ -388,7 +391,7 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate(path, false, parameters, useModalNavigation, true);
         }
 
-        public static Task NavigateToAvailabilityMatchResults(this INavigationService navigationService, bool fromRoot = false, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToAvailabilityMatchResults(this INavigationService navigationService, bool passwordRequired = false, NavigationParameters parameters = null, bool ignoreCheckConnection = false, bool fromRoot = false, bool? useModalNavigation = null, bool animated = true)
         {
             // Unlike NavigateToSearchResultPage, the root path here starts at CalendarPage rather
             // than the tabbed page, and no ForceRefresh is added.
@@ -435,9 +438,9 @@ namespace Favorite.BeldeRix.Extensions
             return navigationService.Navigate(path, false, parameters, useModalNavigation, true);
         }
 
-        public static Task NavigateToThisPage(this INavigationService navigationService, string PageName, bool fromRoot, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
+        public static Task NavigateToThisPage(this INavigationService navigationService, string PageName, bool fromRoot, NavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true, bool isRemoveInBackStack = false)
         {
-            return navigationService.Navigate(PageName, fromRoot, parameters, useModalNavigation, animated);
+            return navigationService.Navigate((isRemoveInBackStack ? "../" : "") + PageName, fromRoot, parameters, useModalNavigation, animated);
         }
 
         public static Task NavigateToFederalW4InformationPage(this INavigationService navigationService, NavigationParameters parameters = null, bool? useModalNavigation = null)

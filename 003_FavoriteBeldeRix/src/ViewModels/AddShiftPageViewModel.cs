@@ -1,5 +1,4 @@
 using System;
-using RenviTro.Events;
 using RenviTro.Helpers;
 using RenviTro.Models;
 using RenviTro.Services;
@@ -180,7 +179,7 @@ namespace Favorite.BeldeRix.ViewModels
             try
             {
                 var employeeInfo = await ProfileRepository.GetNurseInformationAsync();
-                if(employeeInfo.Status == RepositoryResultStatus.Fail)
+                if(employeeInfo.Status == RepositoryResultStatus.Failure)
                 {
                     // When the repository gives no message, a fixed fallback text is shown
                     // instead.
@@ -202,7 +201,7 @@ namespace Favorite.BeldeRix.ViewModels
                 }
 
                 var worksites = await ProfileRepository.GetNurseWorksitesAsync();
-                if (worksites.Status == RepositoryResultStatus.Fail || worksites.Data == null)
+                if (worksites.Status == RepositoryResultStatus.Failure || worksites.Data == null)
                 {
                     return new ProgressResult(false, "Error", 
                         string.IsNullOrWhiteSpace(worksites.ErrorMsg) ? "Request for work site information failed." : worksites.ErrorMsg);
@@ -252,7 +251,7 @@ namespace Favorite.BeldeRix.ViewModels
             var result = await ProfileRepository.GetClientCostCenters(Convert.ToInt32(SelectedWorksite.AccountNumber));
             // A failed request sets AreCostCenters false, so the shift can still be saved without
             // a cost center. The returned result is dropped by WorksiteChanged and never shown.
-            if (result.Status == RepositoryResultStatus.Fail)
+            if (result.Status == RepositoryResultStatus.Failure)
             {
                 AreCostCenters = false;
                 return new ProgressResult(false, "Error",

@@ -366,7 +366,7 @@ namespace Favorite.BeldeRix.ViewModels
                             var clockInResult = await ScheduleRepository.SubmitClockInAsync(scheduleToClockInto);
                             // Any status other than Error counts as success and triggers a
                             // background reload, so the shift's clock-in state refreshes.
-                            if (clockInResult.Status != RepositoryResultStatus.Error)
+                            if (clockInResult.Status != RepositoryResultStatus.Failure)
                             {
                                 await DialogService.AlertAsync("You have successfully clocked in.");
                                 RefreshCalled();
@@ -670,7 +670,7 @@ namespace Favorite.BeldeRix.ViewModels
         private async Task<ProgressResult> LoadTimecards(bool forceRefresh)
         {
             var repositoryResult = await TimecardRepository.GetTimecardsAsync(forceRefresh: forceRefresh);
-            if (repositoryResult.Status == RepositoryResultStatus.Error)
+            if (repositoryResult.Status == RepositoryResultStatus.Failure)
             {
                 return new ProgressResult(false, Resource.Error, string.IsNullOrWhiteSpace(repositoryResult.ErrorMsg) ? "Request for timecards data failed." : repositoryResult.ErrorMsg);
             }
@@ -686,7 +686,7 @@ namespace Favorite.BeldeRix.ViewModels
         private async Task<ProgressResult> LoadNurseWorksites(bool forceRefresh)
         {
             var repositoryResult = await ProfileRepository.GetNurseWorksitesAsync(forceRefresh);
-            if (repositoryResult.Status == RepositoryResultStatus.Error)
+            if (repositoryResult.Status == RepositoryResultStatus.Failure)
             {
                 return new ProgressResult(false, Resource.Error, string.IsNullOrWhiteSpace(repositoryResult.ErrorMsg) ? "Request for nurse worksites data failed." : repositoryResult.ErrorMsg);
             }
@@ -711,7 +711,7 @@ namespace Favorite.BeldeRix.ViewModels
         private async Task<ProgressResult> LoadSchedulesAndWorksites(bool forceRefresh)
         {
             var repositoryResult = await ScheduleRepository.GetSchedulesAsync(forceRefresh);
-            if (repositoryResult.Status == RepositoryResultStatus.Error)
+            if (repositoryResult.Status == RepositoryResultStatus.Failure)
             {
                 return new ProgressResult(false, Resource.Error, string.IsNullOrWhiteSpace(repositoryResult.ErrorMsg) ? "Request for schedule data failed." : repositoryResult.ErrorMsg);
             }
@@ -759,7 +759,7 @@ namespace Favorite.BeldeRix.ViewModels
         private async Task<ProgressResult> LoadAvailability(bool forceRefresh)
         {
             var repositoryResult = await AvailabilityRepository.GetAvailabilityAsync(forceRefresh);
-            if (repositoryResult.Status == RepositoryResultStatus.Error)
+            if (repositoryResult.Status == RepositoryResultStatus.Failure)
             {
                 return new ProgressResult(false, Resource.Error, string.IsNullOrWhiteSpace(repositoryResult.ErrorMsg) ? "Request for availability data failed." : repositoryResult.ErrorMsg);
             }
@@ -784,9 +784,9 @@ namespace Favorite.BeldeRix.ViewModels
                     {
                         var repositoryResult = await DisclosureRepository.GetDisclosuresAsync(forceRefresh: forceRefresh);
 
-                        if (repositoryResult.Status == RepositoryResultStatus.Error)
+                        if (repositoryResult.Status == RepositoryResultStatus.Failure)
                         {
-                            this.ErrorService.BuildAndLogError("Request for disclosure data failed.", nameof(CalendarPageViewModel) + "." + nameof(LoadDisclosures), 0, ErrorType.NonFatalErrorToDisplay);
+                            this.ErrorService.BuildAndLogError("Request for disclosure data failed.", nameof(CalendarPageViewModel) + "." + nameof(LoadDisclosures), 0, ErrorType.Warning);
                         }
                     }
                 }
@@ -803,9 +803,9 @@ namespace Favorite.BeldeRix.ViewModels
                     {
                         var repositoryResult = await LookupRepository.GetMealOptionsLookup();
 
-                        if (repositoryResult.Status == RepositoryResultStatus.Error)
+                        if (repositoryResult.Status == RepositoryResultStatus.Failure)
                         {
-                            this.ErrorService.BuildAndLogError("Request for meal option failed.", nameof(CalendarPageViewModel) + "." + nameof(LoadMealOptions), 0, ErrorType.NonFatalErrorToDisplay);
+                            this.ErrorService.BuildAndLogError("Request for meal option failed.", nameof(CalendarPageViewModel) + "." + nameof(LoadMealOptions), 0, ErrorType.Warning);
                         }
                     }
                 }

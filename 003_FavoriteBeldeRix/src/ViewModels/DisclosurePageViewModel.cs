@@ -44,7 +44,7 @@ namespace Favorite.BeldeRix.ViewModels
             // without one.
             if (userInfo.ApplicationSettings.IsAttestationEnabled)
             {
-                Timecard.Attestation = new Xamarin.Models.AttestationInfo(userInfo.ApplicationSettings.AttestationStatement);
+                Timecard.Attestation = new RenviTro.Models.AttestationInfo(userInfo.ApplicationSettings.AttestationStatement);
                 await NavigationService.NavigateToProfileSignaturePage(Timecard);
             }
             else
@@ -69,7 +69,7 @@ namespace Favorite.BeldeRix.ViewModels
                 await NavigationService.NavigateToCalendarPage();
                 return;
             }
-            Timecard = parameters["Timecard"] as Xamarin.Models.Timecard;
+            Timecard = parameters["Timecard"] as RenviTro.Models.Timecard;
             await LoadDisclosures();
         }
 

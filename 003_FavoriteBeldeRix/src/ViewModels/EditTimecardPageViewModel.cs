@@ -210,7 +210,7 @@ namespace Favorite.BeldeRix.ViewModels
             }
 
             var result = await Repository.SavePendingTimecardAsync(Timecard);
-            if (result.Status == RepositoryResultStatus.Fail)
+            if (result.Status == RepositoryResultStatus.Failure)
             {
                 await DialogService.AlertAsync("Unable to save changes", "Error");
                 return;

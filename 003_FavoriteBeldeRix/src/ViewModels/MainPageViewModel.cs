@@ -81,6 +81,11 @@ namespace Favorite.BeldeRix.ViewModels
                 await NavigationService.NavigateToSettings();
             });
 
+            ChangePasswordCommand = new DelegateCommand(async () =>
+            {
+                await NavigationService.NavigateToThisPage("PasswordChange", false);
+            });
+
             FavoriteBlogCommand = new DelegateCommand(OpenFavoriteBlog);
 
             ShowAttributionsCommand = new DelegateCommand(async () =>
@@ -158,6 +163,8 @@ namespace Favorite.BeldeRix.ViewModels
         public ICommand ShowAttributionsCommand { get; set; }
 
         public ICommand SettingsCommand { get; set; }
+
+        public ICommand ChangePasswordCommand { get; set; }
 
         public ICommand FavoriteBlogCommand { get; set; }
 

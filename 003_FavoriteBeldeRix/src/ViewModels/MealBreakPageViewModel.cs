@@ -199,7 +199,7 @@ namespace Favorite.BeldeRix.ViewModels
             ProgressResult ans = new ProgressResult(true);
 
             RepositoryResult<List<LookupMealOption>> res = await LookupRepository.GetMealOptionsLookup();
-            if (res.Status == RepositoryResultStatus.FAIL)
+            if (res.Status == RepositoryResultStatus.Failure)
             {
                 MealOptions = new List<LookupMealOption>();
                 ans = new ProgressResult(false, Resource.MealOptionHeader, string.IsNullOrWhiteSpace(res.ErrorMsg) ? Resource.MealOptionRequest : res.ErrorMsg);
@@ -344,8 +344,8 @@ namespace Favorite.BeldeRix.ViewModels
                 // The activities service rebuilds the timecard before save, and the returned
                 // instance replaces the current one.
                 Timecard = ActivitiesService.CreateTimeEntryActivity(Timecard);
-                RepositoryResult<PendingTimecard> res = await Repository.SavePendingTimecardAsync(Timecard);
-                if (res.Status == RepositoryResultStatus.FAIL)
+                RepositoryResult<bool> res = await Repository.SavePendingTimecardAsync(Timecard);
+                if (res.Status == RepositoryResultStatus.Failure)
                 {
                     await DialogService.AlertAsync(Resource.UnableTimecardSave, Resource.Error);
                     return;

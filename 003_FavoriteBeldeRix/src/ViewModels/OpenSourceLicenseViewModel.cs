@@ -21,6 +21,11 @@ namespace Favorite.BeldeRix.ViewModels
         /// </summary>
         public string LicenseText { get; set; }
 
+        /// <summary>
+        /// Licence texts are set in a fixed-width face.
+        /// </summary>
+        public string LicenseFontFace => "monospace";
+
         #endregion
     }
 }

@@ -131,14 +131,14 @@ namespace Favorite.BeldeRix.ViewModels
 				return;
 			}
 
-			if (!parameters.ContainsKey(nameof(PendingTimecard.Timecard)))
+			if (!parameters.ContainsKey(RenviTro.Constants.TimecardKey))
 			{
 				await DialogService.AlertAsync("A timecard must be selected for signing.", "Missing Timecard", "Ok");
 				await NavigationService.NavigateToCalendarPage();
 				return;
 			}
 
-			CurrentTimecard = parameters[nameof(PendingTimecard.Timecard)] as PendingTimecard;
+			CurrentTimecard = parameters[RenviTro.Constants.TimecardKey] as PendingTimecard;
 			AttestationStatement = CurrentTimecard.Attestation?.AttestationStatement;
 
 			// Without an attestation statement there is nothing to agree to, so the page leaves

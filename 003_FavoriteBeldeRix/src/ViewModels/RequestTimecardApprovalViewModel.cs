@@ -309,14 +309,14 @@ namespace Favorite.BeldeRix.ViewModels
 				return;
 			}
 
-			if (!parameters.ContainsKey(nameof(PendingTimecard.Timecard)))
+			if (!parameters.ContainsKey(RenviTro.Constants.TimecardKey))
 			{
 				await DialogService.AlertAsync("A timecard must be selected before approval.", "Missing Timecard", "Ok");
 				await NavigationService.NavigateToCalendarPage();
 				return;
 			}
 
-			CurrentTimecard = parameters[nameof(PendingTimecard.Timecard)] as PendingTimecard;
+			CurrentTimecard = parameters[RenviTro.Constants.TimecardKey] as PendingTimecard;
 			// Bypass depends on CurrentTimecard, which was just replaced, so bindings are told to
 			// re-read it.
 			RaisePropertyChanged(nameof(IsBypassSupervisorApproval));

@@ -81,7 +81,7 @@ namespace Favorite.BeldeRix.ViewModels
 
                     // Stops at the first failure. Settings saved before it have already been reset
                     // to clean, so a retry sends only the failed one and those after it.
-                    if (saveResult.Status == RepositoryResultStatus.Failed)
+                    if (saveResult.Status == RepositoryResultStatus.Failure)
                         return new ProgressResult(false, RenviTro.Properties.Resource.Error, string.IsNullOrWhiteSpace(saveResult.ErrorMsg) ? "Request to save settings failed." : saveResult.ErrorMsg);
 
                     // Clearing dirty raises IsDirty, which recomputes SaveEnabled; once the last
@@ -103,7 +103,7 @@ namespace Favorite.BeldeRix.ViewModels
             {
                 var result = await ProfileSettingsRepository.GetProfileSettingsAsync();
 
-                if (result.Status == RepositoryResultStatus.Failed)
+                if (result.Status == RepositoryResultStatus.Failure)
                 {
                     return new ProgressResult(false, "Getting Settings", "Cannot view settings." + Environment.NewLine + Resource.NetworkErrorMessage);
                 }

@@ -7,7 +7,6 @@ using Favorite.BeldeRix.Extensions;
 using Favorite.BeldeRix.ViewModels;
 using RenviTro.Helpers;
 using RenviTro.Models;
-using RenviTro.Models.Constants;
 using RenviTro.Repositories;
 using RenviTro.Services;
 using RenviTro.ViewModels;
@@ -294,7 +293,7 @@ namespace Favorite.BeldeRix.ViewModels
 
             var result = await ScheduleRepository.SubmitClockOutAsync(clockOutViewModel);
             // Only Invalid counts as a failure; any other status lets the flow go on to submit.
-            if (result.Status == RepositoryResultStatus.Invalid)
+            if (result.Status == RepositoryResultStatus.Failure)
             {
                 return new ProgressResult(false, "Error Clock Out", $"Unable to clock out.{Environment.NewLine}Please try it later.");
             }
@@ -307,7 +306,7 @@ namespace Favorite.BeldeRix.ViewModels
             var result = await TimecardRepository.SubmitTimecardAsync(CurrentTimecard);
             switch (result.Status)
             {
-                case RepositoryResultStatus.Invalid:
+                case RepositoryResultStatus.Failure:
                     var sb = new StringBuilder();
                     sb.AppendLine(!string.IsNullOrWhiteSpace(result.ErrorMsg) ? result.ErrorMsg : "Unable to submit your timecard. Please try again.");
                     sb.AppendLine();
@@ -316,7 +315,7 @@ namespace Favorite.BeldeRix.ViewModels
 
                 // DeliveryFailed means the repository kept the timecard for later delivery, so it
                 // is reported as success with an offline notice.
-                case RepositoryResultStatus.DeliveryFailed:
+                case RepositoryResultStatus.Cached:
                     return new ProgressResult(true, "Offline", "You are offline, but your timecard has been saved for delivery. Refresh the app to send once connection is restored.");
             }
 

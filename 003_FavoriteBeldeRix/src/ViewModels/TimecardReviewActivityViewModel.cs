@@ -3,7 +3,6 @@ using System.Windows.Input;
 using RenviTro.Extensions;
 using RenviTro.Helpers;
 using RenviTro.Models;
-using RenviTro.Models.Constants;
 using RenviTro.ViewModels;
 using Prism.Commands;
 using Xamarin.Essentials;

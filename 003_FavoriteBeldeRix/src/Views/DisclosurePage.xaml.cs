@@ -1,4 +1,3 @@
-using Favorite.BeldeRix.Services;
 using Favorite.BeldeRix.ViewModels;
 using Prism.Mvvm;
 using Rg.Plugins.Popup.Extensions;

@@ -82,20 +82,10 @@ namespace Favorite.BeldeRix.Views
 			entryStyle.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = GetResource(resources, "ColoredText") });
 			resources.Add("EntryStyle", entryStyle);
 
-			var emptyActivityTemplate = new DataTemplate();
-			((IDataTemplate)emptyActivityTemplate).LoadTemplate = new EmptyActivityTemplateLoader
-			{
-				parentValues = new object[] { emptyActivityTemplate, resources, this },
-				root = this
-			}.LoadDataTemplate;
+			var emptyActivityTemplate = CreateActivityItemTemplate();
 			resources.Add("EmptyActivityTemplate", emptyActivityTemplate);
 
-			var activityTemplate = new DataTemplate();
-			((IDataTemplate)activityTemplate).LoadTemplate = new ActivityTemplateLoader
-			{
-				parentValues = new object[] { activityTemplate, resources, this },
-				root = this
-			}.LoadDataTemplate;
+			var activityTemplate = CreateActivityTemplate();
 			resources.Add("ActivityTemplate", activityTemplate);
 
 			var timecardActivityTemplates = new EditTimecardActivityTemplateSelector

@@ -1,11 +1,10 @@
 using Favorite.Platform.Controls;
 using Favorite.BeldeRix.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Internals;
 
 namespace Favorite.BeldeRix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditTimecardPage : ContentPage
     {
         private ContentPage EditPage;

@@ -39,7 +39,7 @@ namespace RenviTro.Models
         public string Name { get; set; }
 
         public string Code { get; set; }
-        public int ProfessionalClassificationId { get; set; }
+        public int? ProfessionalClassificationId { get; set; }
         public string State { get; set; }
         public string LicenseNumber { get; set; }
         public string ExpirationDate { get; set; }
@@ -77,6 +77,10 @@ namespace RenviTro.Models
 
         public bool CanViewDetail { get; set; }
         public bool CanDelete { get; set; }
+        /// <summary>
+        /// Set while the document's detail page is being opened.
+        /// </summary>
+        public bool IsViewCall { get; set; }
         public int TranslationCodeId { get; set; }      
         public int CategoryTypeId { get; set; }
 

@@ -14,6 +14,8 @@ namespace RenviTro.Views
     /// <summary>A page for Assignments.</summary>
     public partial class AssignmentsPage : ContentPage
     {
+        private ListView AssignmentsListView;
+
         /// <summary>
         /// Builds the page in code; resources are registered first because later lookups through
         /// FindStaticResource expect them, and a missing key yields null, which throws when cast to
@@ -266,6 +268,7 @@ namespace RenviTro.Views
             };
             submittalList.ItemTemplate = submittalTemplateSelector;
             grid.Children.Add(submittalList);
+            AssignmentsListView = submittalList;
 
             Content = grid;
         }

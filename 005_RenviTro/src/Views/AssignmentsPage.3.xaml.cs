@@ -1,12 +1,10 @@
 using Favorite.Platform.Controls;
-using RenviTro.ViewModels.Assignment;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace RenviTro.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AssignmentsPage : ContentPage
     {
         public static readonly BindableProperty PageIsTabProperty = BindableProperty.Create(
@@ -15,13 +13,6 @@ namespace RenviTro.Views
             typeof(AssignmentsPage),
             false,
             BindingMode.OneWay);
-
-        public bool PageIsTab { get; set; }
-
-        public AssignmentsPage()
-        {
-            InitializeComponent();
-        }
 
         private DataTemplate CreateSavedSearchItemTemplate()
         {

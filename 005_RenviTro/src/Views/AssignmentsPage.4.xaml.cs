@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using RenviTro.Models;
 using RenviTro.ViewModels;
-using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace RenviTro.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AssignmentsPage : ContentPage
     {
         private DataTemplate CreateGroupHeaderTemplate()
@@ -38,25 +36,6 @@ namespace RenviTro.Views
 
                 return new ViewCell { View = layout };
             });
-        }
-
-        private object FindStaticResource(string key)
-        {
-            // Page resources are checked first so a page-level entry with the same key overrides
-            // the application-wide one.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-            {
-                return value;
-            }
-
-            // A missing key fails loudly here instead of returning null, because the callers unbox
-            // the result straight to Color.
-            throw new KeyNotFoundException($"Resource '{key}' not found.");
         }
     }
 }

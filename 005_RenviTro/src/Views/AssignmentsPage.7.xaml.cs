@@ -5,19 +5,8 @@ using Xamarin.Forms.Xaml;
 namespace RenviTro.Views
 {
     /// <summary>AssignmentsPage class.</summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AssignmentsPage : ContentPage
 	{
-		#region Constructors
-
-		/// <summary>Initializes a new instance of the <see cref="AssignmentsPage" /> class.</summary>
-		public AssignmentsPage()
-		{
-			InitializeComponent();
-		}
-
-		#endregion
-
 		#region Templates
 
 		/// <summary>Builds the list cell that shows one assignment.</summary>

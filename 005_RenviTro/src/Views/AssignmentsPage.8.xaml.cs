@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenviTro.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AssignmentsPage : ContentPage
     {
         public AssignmentsPage()
@@ -31,12 +30,12 @@ namespace RenviTro.Views
             var viewModel = BindingContext as BaseViewModel;
             // Scrolling is awaited before the view model is handed the item, so the entry is
             // centred in view before the page's logic runs.
-            await AssignmentsListView.ScrollTo(item, ScrollToPosition.Center, true);
+            AssignmentsListView.ScrollTo(item, ScrollToPosition.Center, true);
             await viewModel.SelectItem(item);
             // Clearing the selection lets the same entry be chosen again, since ItemSelected fires
             // only when the selection changes. It also raises ItemSelected with a null item, which
             // the early return above absorbs.
-            AssignmentsListView.DeselectItem();
+            AssignmentsListView.SelectedItem = null;
         }
 
         private sealed class AssignmentItemTemplate

@@ -14,10 +14,13 @@ namespace RenviTro.Views
             set => SetValue(PageIsTabProperty, value);
         }
 
-        public AssignmentsPage()
-        {
-            InitializeComponent();
-        }
+        // The code-built InitializeComponent (.2) asks for its list templates under these names;
+        // the templates themselves are built in .3, .4, .5, .7 and .8.
+        private object LoadSavedSearchTemplate() => CreateSavedSearchItemTemplate().CreateContent();
+        private object LoadSubmittalGroupHeaderTemplate() => CreateGroupHeaderTemplate().CreateContent();
+        private object LoadPerDiemTemplate() => CreateAssignmentTemplate().CreateContent();
+        private object LoadContractTemplate() => CreateAssignmentCell();
+        private object LoadDirectHireTemplate() => new AssignmentItemTemplate().LoadDataTemplate();
 
         protected override void OnAppearing()
         {

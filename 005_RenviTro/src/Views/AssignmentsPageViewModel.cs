@@ -1,5 +1,6 @@
 using RenviTro.Helpers;
 using RenviTro.Models;
+using RenviTro.Properties;
 using RenviTro.Repositories;
 using RenviTro.Services;
 using Prism.Commands;
@@ -352,7 +353,7 @@ namespace RenviTro.Views
 
             RepositoryResult<SavedSearch> searchResult = await ProfileRepository.SavedSearchesAsync();
 
-            if (searchResult.Status == RepositoryStatus.Error)
+            if (searchResult.Status == RepositoryResultStatus.Failure)
             {
                 return new ProgressResult(false, Resource.Error, string.IsNullOrWhiteSpace(searchResult.ErrorMsg)
                     ? "Request for saved search data failed." : searchResult.ErrorMsg);
@@ -438,7 +439,7 @@ namespace RenviTro.Views
         {
             // The id arrives boxed from RunTaskWithProgressDialog and is unboxed back to int.
             RepositoryResult<bool> profileResult = await ProfileRepository.SavedSearchDeleteAsync((int)savedSearchId);
-            if (profileResult.Status == RepositoryStatus.Error)
+            if (profileResult.Status == RepositoryResultStatus.Failure)
             {
                 return new ProgressResult(false, Resource.Error,
                     string.IsNullOrWhiteSpace(profileResult.ErrorMsg) ? "Request to delete saved search failed." : profileResult.ErrorMsg);
@@ -545,7 +546,7 @@ namespace RenviTro.Views
 
             RepositoryResult<Submittal> submittalResult = await ProfileRepository.OrderProposalsAsync();
 
-            if (submittalResult.Status == RepositoryStatus.Error)
+            if (submittalResult.Status == RepositoryResultStatus.Failure)
             {
                 return new ProgressResult(false, Resource.Error, string.IsNullOrWhiteSpace(submittalResult.ErrorMsg)
                     ? "Request for submittal data failed." : submittalResult.ErrorMsg);

@@ -162,7 +162,7 @@ namespace RenviTro.Views
 
                 // A null response, an Error status or any non-blank ErrorMsg counts as a failure.
                 // All three go through the catch, so one path sets the error flags.
-                if (response == null || response.Status == RepositoryStatus.Error || !string.IsNullOrWhiteSpace(response.ErrorMsg))
+                if (response == null || response.Status == RepositoryResultStatus.Failure || !string.IsNullOrWhiteSpace(response.ErrorMsg))
                 {
                     // response may be null here, so ErrorMsg is read with ?. and the generic
                     // message is the fallback. This message only reaches the log.

@@ -119,7 +119,7 @@ namespace RenviTro.Views
                 // results page can show which orders succeeded.
                 var addedMatches = GroupedMatches.SelectMany(g => g.Where(o => o.IsSelected));
                 await CommonNavigationService.NavigateToThisPage($"{nameof(MatchingResultsPage)}",
-                    new NavigationParameters { { "MatchesAddedKey", addedMatches } }, needRefreshPrevPage: true);
+                    new NavigationParameters { { "MatchesAddedKey", addedMatches } });
 
                 // Cleared after navigating so a later return to this page does not show the old
                 // matches.
@@ -168,8 +168,8 @@ namespace RenviTro.Views
                     case OrderTypeEnum.PerDiem:
                         tasksList.AddRange(GroupedMatches.SelectMany(g => g.Where(o => o.IsSelected)).Select(o => AttachToOrder(o, OrderService.MatchToOrder)).ToList());
                         break;
-                    case OrderTypeEnum.StartProfileFillingProcess:
-                    case OrderTypeEnum.OrderStaffing:
+                    case OrderTypeEnum.Contract:
+                    case OrderTypeEnum.DirectHire:
                         tasksList.AddRange(GroupedMatches.SelectMany(g => g.Where(o => o.IsSelected)).Select(o => AttachToOrder(o, OrderService.ProposeToOrder)).ToList());
                         break;
                     default:
@@ -178,7 +178,7 @@ namespace RenviTro.Views
                 // All calls run at once; the first thrown exception is turned into an error
                 // result, while calls that finished keep their OrderSuccessful flags.
                 await Task.WhenAll(tasksList.ToArray());
-                return new ProgressResult();
+                return new ProgressResult(true);
             }
             catch (Exception ex)
             {
@@ -260,7 +260,7 @@ namespace RenviTro.Views
         {
             List<Match> allMatches = GroupedMatches.Select(s => s).SelectMany(s => s).ToList();
             // Nothing to verify; returns success so no toast is shown.
-            if (allMatches.Count == 0) { return new ProgressResult(); }
+            if (allMatches.Count == 0) { return new ProgressResult(true); }
 
             try
             {
@@ -308,7 +308,7 @@ namespace RenviTro.Views
                     return new ProgressResult(false, Resource.VerifyDocumentCredentialTitle, "Some order(s) failed to verify credential.");
                 }
 
-                return new ProgressResult();
+                return new ProgressResult(true);
             }
             catch (Exception ex)
             {

@@ -151,7 +151,7 @@ namespace RenviTro.Views
 				parameters.Add("MessageContactKey", contactViewModel);
 
 				//have to replace the page on the nav stack as back button after creating the thread will cause it to go back to this page, not the thread list
-				await _commonNavigationService.NavigateToMessageThreadPage(parameters, null, true);
+				await _commonNavigationService.NavigateToMessageThreadPage(parameters, null, true, true);
 			}
 			catch (Exception ex)
 			{
@@ -183,7 +183,7 @@ namespace RenviTro.Views
 
 				var response = await _messagingRepository.GetContactsAsync(0);
 				// A non-empty ErrorMsg counts as failure even when the status is not Failed.
-				if (response == null || response.Status == Models.RepositoryStatusEnum.Failed || !string.IsNullOrWhiteSpace(response.ErrorMsg))
+				if (response == null || response.Status == Repositories.RepositoryResultStatus.Failure || !string.IsNullOrWhiteSpace(response.ErrorMsg))
 				{
 					// A null-conditional is used because the response itself may be null here.
 					throw new Exception("GetContacts request failed. " + response?.ErrorMsg);

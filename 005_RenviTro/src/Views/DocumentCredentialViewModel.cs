@@ -16,6 +16,7 @@ using Prism.Events;
 using Prism.Navigation;
 using StaffingDTO;
 using StaffingDTO.DocAndCred;
+using StaffingDTO.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,6 +62,11 @@ namespace RenviTro.Views
         }
 
         public bool HasResume { get => hasResume; set => SetProperty(ref hasResume, value); }
+        private bool highlightMessage;
+        /// <summary>
+        /// Set when a document request opened the page; the page then highlights its description.
+        /// </summary>
+        public bool HighlightMessage { get => highlightMessage; set => SetProperty(ref highlightMessage, value); }
         private int ResumeId { get; set; }
 
         public DelegateCommand UploadResumeCommand { get; }
@@ -138,6 +144,15 @@ namespace RenviTro.Views
         {
             EventAggregator.GetEvent<ExpiringDocumentCountInCategoryChangedEvent>().Unsubscribe(ExpiringDocumentCountChanged);
 		}
+
+        public override Task OnNavigatingTo(INavigationParameters parameters)
+        {
+            if (parameters?.ContainsKey("HighlightMessage") == true)
+            {
+                HighlightMessage = parameters.GetValue<bool>("HighlightMessage");
+            }
+            return base.OnNavigatingTo(parameters);
+        }
 
         public override async Task OnTabActivated(NavigationParameters parameters)
         {

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using RenviTro.Helpers;
 using RenviTro.ViewModels;
-using RenviTro.ViewModels.DocumentVerification;
 using Prism.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,5 @@
 using Favorite.Platform.Dtos;
+using RenviTro.Document;
 using RenviTro.Dtos;
 using RenviTro.Models;
 using RenviTro.Services;
@@ -243,7 +244,7 @@ namespace RenviTro.Views
                                 {
                                     await DialogService.AlertAsync($"Category list cannot be loaded for {SelectedCategory.Text}");
                                 }
-                                else if (SelectedCategory.IntKey.Value == (int)DocumentType.License)
+                                else if (SelectedCategory.IntKey.Value == (int)DocumentCatogery.License)
                                 {
                                     SelectedClass = lookup.FirstOrDefault(a => a.IntKey == RecognizeData.LookupItem.ClassId);
                                 }
@@ -304,7 +305,7 @@ namespace RenviTro.Views
                 // section type throws here, and nothing catches the exception inside ContinueFunc.
                 if (man is DocumentManagementViewModel)
                 {
-                    SelectionClassItem model = selectedClass as SelectionClassItem;
+                    SelectionDocumentItem model = selectedClass as SelectionDocumentItem;
                     RecognizeData.LookupItem = new DocumentLookupItemDto
                     {
                         RequiresCompletionDate = model.RequiresCompletionDate,

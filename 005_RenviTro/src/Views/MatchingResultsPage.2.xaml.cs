@@ -1,10 +1,5 @@
 using Favorite.Platform.Controls;
 using RenviTro.Converters;
-using RenviTro.ModelView.AssignmentSearch.AssignmentSearchResults;
-using RenviTro.ModelView.AssignmentSearch.AssignmentSearchResults.CancelRequestConfirmationPopup;
-using RenviTro.ModelView.AssignmentSearch.AssignmentSearchResults.ReOrderPopup;
-using RenviTro.ModelView.CurrentOrder;
-using RenviTro.Popups;
 using RenviTro.TempleteSelectors;
 using RenviTro.Themes;
 using Xamarin.Forms;

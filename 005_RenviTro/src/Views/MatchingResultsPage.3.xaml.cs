@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenviTro.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchingResultsPage : ContentPage
     {
         public MatchingResultsPage()
@@ -13,7 +12,7 @@ namespace RenviTro.Views
 
         }
 
-        private ContentPage MatchResultsPage => this;
+        private MatchingResultsPage MatchResultsPage;
 
         /// <summary>
         /// Each access to this property builds a new DataTemplate, and the template's factory runs
@@ -58,19 +57,5 @@ namespace RenviTro.Views
 
             return new ViewCell { View = header };
         });
-
-        /// <summary>
-        /// Page resources take precedence, and the application's resources are the fallback. The
-        /// application indexer throws when the key exists in neither place.
-        /// </summary>
-        private object GetStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            return Application.Current.Resources[key];
-        }
     }
 }

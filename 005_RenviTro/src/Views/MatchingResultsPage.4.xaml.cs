@@ -1,16 +1,12 @@
 using System;
 using System.Runtime.CompilerServices;
 using Favorite.Platform.Controls;
-using RenviTro.Controls.CustomControls;
 using RenviTro.Models;
 using RenviTro.ViewModels;
-using RenviTro.ViewModels.Assignment;
-using RenviTro.Views.Order;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace RenviTro.Views {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MatchingResultsPage : ContentPage {
 
 		/// <summary>
@@ -18,7 +14,7 @@ namespace RenviTro.Views {
 		/// grid. All bindings are string paths on the row item, so a misspelt name binds to nothing
 		/// with no error.
 		/// </summary>
-		private ViewCell LoadMatchDataTemplate() {
+		private ViewCell LoadPerDiemOrderTemplate() {
 			var headerLayout = new StackLayout {
 				Spacing = 5,
 				Padding = new Thickness(15, 10, 10, 10),

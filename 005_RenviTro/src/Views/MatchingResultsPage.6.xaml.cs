@@ -5,30 +5,9 @@ using Xamarin.Forms.Xaml;
 
 namespace RenviTro.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MatchingResultsPage : ContentPage
 	{
-		public MatchingResultsPage ()
-		{
-			InitializeComponent ();
-		}
-
-		/// <summary>
-		/// Looks up the page's own resources first, so a page-level key overrides an
-		/// application-wide one. Returns null when neither has the key, so the casts to Color below
-		/// throw for a missing colour key.
-		/// </summary>
-		private object FindResource (string key)
-		{
-			object value;
-			if (Resources != null && Resources.TryGetValue (key, out value))
-				return value;
-			if (Application.Current != null && Application.Current.Resources.TryGetValue (key, out value))
-				return value;
-			return null;
-		}
-
-		private object LoadMatchTemplate ()
+		private object LoadDirectHireOrderTemplate ()
 		{
 			// Header labels share one style, so weekday, month and day render alike.
 			var headerStyle = (Style)FindResource ("ContractDirectHireHeaderLabelStyle");

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenviTro.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchingResultsPage : ContentPage
     {
         /// <summary>
@@ -23,7 +22,7 @@ namespace RenviTro.Views
         /// Builds the match cell in code; each call returns a new cell, so every row gets its own
         /// set of views and triggers.
         /// </summary>
-        private object LoadMatchTemplate()
+        private object LoadContractOrderTemplate()
         {
             // Every label shares the same construction path so each one picks up its style from
             // the resource lookup and binds Text to one property of the match item.

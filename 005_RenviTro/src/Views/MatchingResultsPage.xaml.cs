@@ -6,11 +6,9 @@ namespace RenviTro.Views
         [XamlCompilation(XamlCompilationOptions.Compile)]
         public partial class MatchingResultsPage : ContentPage
         {
-                public MatchingResultsPage()
-                {
-                        // Must run first: fields for XAML-named elements stay null until this
-                        // returns.
-                        InitializeComponent();
-                }
+                // The code-built InitializeComponent (.2) asks for these group headers by name;
+                // they are built in .3 and .9.
+                private object LoadMatchesGroupHeaderTemplate() => MatchesGroupHeaderTemplate.CreateContent();
+                private object LoadListGroupHeaderTemplate() => CreateMatchHeaderTemplate().CreateContent();
         }
 }

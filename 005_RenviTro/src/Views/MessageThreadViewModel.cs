@@ -229,7 +229,7 @@ namespace RenviTro.Views
             {
                 var messagesApiResult = await _messagingRepository.GetMessagesForThreadAsync(ContactId, _offset, _limit, ShowArchivedMessages);
 
-                if (messagesApiResult?.Data == null || messagesApiResult.Status == StaffingDTO.ApiStatus.Fail || !string.IsNullOrWhiteSpace(messagesApiResult.ErrorMsg))
+                if (messagesApiResult?.Data == null || messagesApiResult.Status == RepositoryResultStatus.Failure || !string.IsNullOrWhiteSpace(messagesApiResult.ErrorMsg))
                 {
                     throw new Exception($"GetMessages request failed for recipient with ID {ContactId}. " + messagesApiResult?.ErrorMsg);
                 }
@@ -313,7 +313,7 @@ namespace RenviTro.Views
                 var contactApiResult = await _messagingRepository.GetContactsAsync(ContactId);
 
                 if (contactApiResult == null || contactApiResult.Data == null ||
-                    contactApiResult?.Status == StaffingDTO.ApiStatus.Fail || !string.IsNullOrWhiteSpace(contactApiResult?.ErrorMsg))
+                    contactApiResult?.Status == RepositoryResultStatus.Failure || !string.IsNullOrWhiteSpace(contactApiResult?.ErrorMsg))
                 {
                     throw new Exception($"GetContacts request failed to retrieve data for user with ID {ContactId}. " + contactApiResult?.ErrorMsg);
                 }
@@ -404,7 +404,7 @@ namespace RenviTro.Views
 
                 // A null result, a Fail status, any error text or a false Data all count as
                 // failure.
-                if (markMessageResult == null || markMessageResult.Status == StaffingDTO.ApiStatus.Fail || !string.IsNullOrWhiteSpace(markMessageResult.ErrorMsg) || !markMessageResult.Data)
+                if (markMessageResult == null || markMessageResult.Status == RepositoryResultStatus.Failure || !string.IsNullOrWhiteSpace(markMessageResult.ErrorMsg) || !markMessageResult.Data)
                 {
                     throw new Exception($"Mark message request failed for Message with ID {message.Id}. " + markMessageResult?.ErrorMsg);
                 }
@@ -468,7 +468,7 @@ namespace RenviTro.Views
                 {
                     throw new Exception($"SendMessage request failed for recipient with ID {_contact.Id}. " + sendMessageResult?.ErrorMsg);
                 }
-                else if (sendMessageResult.Status == StaffingDTO.ApiStatus.Fail && !string.IsNullOrWhiteSpace(sendMessageResult.ErrorMsg))
+                else if (sendMessageResult.Status == RepositoryResultStatus.Failure && !string.IsNullOrWhiteSpace(sendMessageResult.ErrorMsg))
                 {
                     DialogService.Toast(sendMessageResult.ErrorMsg, TimeSpan.FromSeconds(2));
                     return;

@@ -5,9 +5,6 @@ using Favorite.Platform;
 using Favorite.Platform.Controls;
 using Favorite.Platform.Effects;
 using RenviTro.Controls;
-using RenviTro.Features.Messaging;
-using RenviTro.Features.Messaging.Services;
-using RenviTro.ViewModels.Messaging;
 
 using Prism.Logging;
 using Prism.Navigation;
@@ -22,6 +19,8 @@ namespace RenviTro.Views
 	{
 		private sealed partial class gz
 		{
+			internal object[] parentValues;
+
 			/// <summary>
 			/// Builds one conversation-group row as a ViewCell; each cell gets its own grid, so a
 			/// change here applies to every row in the list.

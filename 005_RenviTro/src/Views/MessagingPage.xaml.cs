@@ -1,5 +1,7 @@
 using System;
 using RenviTro.ViewModels;
+using Plugin.Iconize;
+using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -9,6 +11,9 @@ namespace RenviTro.Views
     public partial class MessagingPage : ContentPage
     {
         private bool _tabWasLoaded;
+        private IconButton menuButton;
+        private RadSideDrawer filterMessagesMenu;
+        private Grid filterOptionsGrid;
 
         public MessagingPage()
         {

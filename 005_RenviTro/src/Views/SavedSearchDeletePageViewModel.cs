@@ -85,7 +85,7 @@ namespace RenviTro.Views
             }
             // An error status or any non-blank message counts as failure, even when data is
             // present.
-            if (result.Status == RepositoryActionStatus.Error || !string.IsNullOrWhiteSpace(result.ErrorMsg))
+            if (result.Status == RepositoryResultStatus.Failure || !string.IsNullOrWhiteSpace(result.ErrorMsg))
             {
                 throw new Exception(string.IsNullOrWhiteSpace(result.ErrorMsg) ? "Request for saved search data failed." : result.ErrorMsg);
             }
@@ -137,7 +137,7 @@ namespace RenviTro.Views
                         await ProfileRepository.SavedSearchDeleteAsync(search.SavedSearchId.Value);
                     // A null result is treated as a failure, so the ?. below keeps the message
                     // lookup from throwing.
-                    if (deleteSavedSearchResult == null || deleteSavedSearchResult.Status == RepositoryActionStatus.Error ||
+                    if (deleteSavedSearchResult == null || deleteSavedSearchResult.Status == RepositoryResultStatus.Failure ||
                         !string.IsNullOrWhiteSpace(deleteSavedSearchResult.ErrorMsg))
                     {
                         throw new Exception(string.IsNullOrWhiteSpace(deleteSavedSearchResult?.ErrorMsg) ?

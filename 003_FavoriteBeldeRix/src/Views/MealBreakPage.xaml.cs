@@ -4,11 +4,10 @@ using Xamarin.Forms.Xaml;
 namespace Favorite.BeldeRix.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class EditTimecardPage : ContentPage
+    public partial class MealBreakPage : ContentPage
     {
-        public EditTimecardPage()
+        public MealBreakPage()
         {
-            // Builds the controls declared in XAML; named elements are null before this.
             InitializeComponent();
         }
     }
