@@ -1,11 +1,12 @@
 // Stands in for the Android platform (Xamarin.Forms.Platform.Android.FormsAppCompatActivity),
 // written from the app's calls: the activity that hosts a Xamarin.Forms Application. It makes the
 // application current, starts, sleeps and resumes it with the activity's lifecycle, hands Back to
-// the page, shows the pages (appearing and disappearing, modal pages over the main page), and shows
-// the pages' alerts and action sheets as Android dialogs.
+// the page, shows the pages (appearing and disappearing, modal pages over the main page, the
+// selected tab of a tabbed page), and shows the pages' alerts and action sheets as Android dialogs.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
@@ -20,6 +21,7 @@ namespace Xamarin.Forms.Platform.Android
         XFApplication application;
         ModalNavigation modals;
         Page shownMainPage;
+        readonly ConditionalWeakTable<TabbedPage, object> watchedTabs = new ConditionalWeakTable<TabbedPage, object>();
         bool started;
         bool sleeping;
 
@@ -37,9 +39,9 @@ namespace Xamarin.Forms.Platform.Android
             XFApplication.Current = application;
             modals = new ModalNavigation(this);
             application.NavigationProxy.Inner = modals;
-            foreach (var element in application.Descendants().OfType<VisualElement>())
-                element.IsPlatformEnabled = true;
-            application.DescendantAdded += (s, e) => { if (e.Element is VisualElement v) v.IsPlatformEnabled = true; };
+            foreach (var element in application.Descendants())
+                Enable(element);
+            application.DescendantAdded += (s, e) => Enable(e.Element);
             application.PropertyChanged += OnApplicationPropertyChanged;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => RunOnUiThread(() => ShowAlert(args)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => RunOnUiThread(() => ShowActionSheet(args)));
@@ -105,8 +107,53 @@ namespace Xamarin.Forms.Platform.Android
 
         void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(XFApplication.MainPage) && started)
+            if (e.PropertyName != nameof(XFApplication.MainPage))
+                return;
+            EnableTree(application.MainPage);
+            if (started)
                 ShowMainPage();
+        }
+
+        /// <summary>A shown page and everything in it is platform-enabled (its alerts wait until
+        /// it is); a new main page or modal page raises no DescendantAdded, so it is walked here.</summary>
+        void EnableTree(Page page)
+        {
+            if (page == null)
+                return;
+            Enable(page);
+            foreach (var element in page.Descendants())
+                Enable(element);
+        }
+
+        void Enable(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsPlatformEnabled)
+                visual.IsPlatformEnabled = true;
+            if (element is TabbedPage tabs && !watchedTabs.TryGetValue(tabs, out _))
+            {
+                watchedTabs.Add(tabs, null);
+                var selected = tabs.CurrentPage;
+                tabs.CurrentPageChanged += (s, e) =>
+                {
+                    var old = selected;
+                    selected = tabs.CurrentPage;
+                    if (!started || !IsShown(tabs))
+                        return;
+                    // The tab that goes appears and disappears like a page (a navigation page in
+                    // it passes this on to its current page).
+                    old?.SendDisappearing();
+                    selected?.SendAppearing();
+                };
+            }
+        }
+
+        /// <summary>The page is on screen: the current page or a page it shows as its current one.</summary>
+        bool IsShown(Page page)
+        {
+            for (var shown = CurrentPage; shown != null; shown = (shown as IPageContainer<Page>)?.CurrentPage)
+                if (shown == page)
+                    return true;
+            return false;
         }
 
         void ShowMainPage()
@@ -161,6 +208,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var covered = activity.CurrentPage;
                 page.Parent = activity.application;
+                activity.EnableTree(page);
                 stack.Add(page);
                 covered?.SendDisappearing();
                 page.SendAppearing();
