@@ -289,9 +289,14 @@ namespace AndroidDevice
                 return;
             if (element is VisualElement visual)
             {
-                if (!visual.IsVisible)
-                    return;
                 EnsureRenderer(visual);
+                if (!visual.IsVisible)
+                {
+                    // Android makes renderers for hidden views too.
+                    foreach (var child in Children(element))
+                        EnsureHidden(child);
+                    return;
+                }
             }
             try
             {
@@ -689,6 +694,14 @@ namespace AndroidDevice
         {
             try { action(); }
             catch (Exception e) { Line("(could not show the page: " + e.Message + ")"); }
+        }
+
+        void EnsureHidden(Element element)
+        {
+            if (element is VisualElement visual)
+                EnsureRenderer(visual);
+            foreach (var child in Children(element))
+                EnsureHidden(child);
         }
 
         void EnsureRenderer(VisualElement element)

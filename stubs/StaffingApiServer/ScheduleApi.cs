@@ -336,7 +336,7 @@ namespace StaffingApiServer
             var payDay = end.Date.AddDays((5 - (int)end.DayOfWeek + 7) % 7 + 7);
             var tc = new JsonObject
             {
-                ["ScheduleId"] = schedule.Int("ScheduleId"), ["TimeEntryId"] = sent.Int("TimeEntryId") ?? s.NextId(), ["AvailabilityId"] = null,
+                ["ScheduleId"] = schedule.Int("ScheduleId"), ["TimeEntryId"] = sent.Int("TimeEntryId") is int id && id > 0 ? id : s.NextId(), ["AvailabilityId"] = null,
                 ["WorksiteId"] = w.Int("WorksiteId"), ["Worksite"] = s.WorksiteModel(w),
                 ["Activity"] = new JsonArray(new JsonObject
                 {

@@ -134,6 +134,12 @@ namespace Favorite.BeldeRix.Extensions
 
             parameters.Add("NavigationBarIsVisible", true);
 
+            // A document request opens the page with its description highlighted.
+            if (highlightMessage)
+            {
+                parameters.Add("HighlightMessage", true);
+            }
+
             // Like the assignments route, the root path opens the calendar tab and relies on
             // TabbedPageIndex to select the target tab.
             var path = fromRoot

@@ -28,8 +28,8 @@ namespace RenviTro.Views
             // If the BindingContext is not a BaseViewModel this is null, and the SelectItem call
             // below would throw.
             var viewModel = BindingContext as BaseViewModel;
-            // Scrolling is awaited before the view model is handed the item, so the entry is
-            // centred in view before the page's logic runs.
+            // The scroll is asked for before the view model is handed the item, so the entry is
+            // centred in view when the page's logic runs.
             AssignmentsListView.ScrollTo(item, ScrollToPosition.Center, true);
             await viewModel.SelectItem(item);
             // Clearing the selection lets the same entry be chosen again, since ItemSelected fires

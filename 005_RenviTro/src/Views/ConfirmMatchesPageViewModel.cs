@@ -119,7 +119,7 @@ namespace RenviTro.Views
                 // results page can show which orders succeeded.
                 var addedMatches = GroupedMatches.SelectMany(g => g.Where(o => o.IsSelected));
                 await CommonNavigationService.NavigateToThisPage($"{nameof(MatchingResultsPage)}",
-                    new NavigationParameters { { "MatchesAddedKey", addedMatches } });
+                    new NavigationParameters { { "MatchesAddedKey", addedMatches } }, needRefreshPrevPage: true);
 
                 // Cleared after navigating so a later return to this page does not show the old
                 // matches.

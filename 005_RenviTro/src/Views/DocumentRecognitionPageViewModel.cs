@@ -281,10 +281,13 @@ namespace RenviTro.Views
             if (man != null)
             {
                 UpdateRecognizeData(man);
+                // The page's Cleanup disposes PickedFile once it is popped, so the section gets
+                // the file's bytes in a copy taken before going back.
+                var handedOverFile = new FileDataDto { DataBytes = PickedFile.DataBytes, FileName = PickedFile.FileName, Extenstion = PickedFile.Extenstion };
                 // GoBackAsync is async void, so the handover below starts before the back
                 // navigation has finished.
                 GoBackAsync();
-                man.HandleRecognizeItem(RecognizeData, PickedFile);
+                man.HandleRecognizeItem(RecognizeData, handedOverFile);
             }
         }
 

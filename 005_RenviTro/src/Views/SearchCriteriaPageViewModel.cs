@@ -58,7 +58,8 @@ namespace RenviTro.Views
         public List<string> OrderTypes { get; } = OrderTypeNames.ToList();
 
         /// <summary>
-        /// Choosing another order type loads that type's search options.
+        /// Choosing another order type loads that type's search options, every criterion back
+        /// at "Any".
         /// </summary>
         public int OrderTypeIndex
         {
@@ -67,6 +68,7 @@ namespace RenviTro.Views
             {
                 if (SetProperty(ref orderTypeIndex, value))
                 {
+                    City = null;
                     _ = LoadCriteria();
                 }
             }
@@ -370,7 +372,7 @@ namespace RenviTro.Views
         /// <summary>
         /// The search as the server reads it: the ids of the chosen options per criterion.
         /// </summary>
-        public SearchFilter BuildFilter()
+        private SearchFilter BuildFilter()
         {
             List<int> ids(IEnumerable<LookupItem> items) => items?.Where(i => i.Selected == true).Select(i => i.Id).ToList() ?? new List<int>();
             var perDiem = Options as PerDiemFilter;
@@ -388,7 +390,7 @@ namespace RenviTro.Views
         /// <summary>
         /// The criteria as text, shown by the results page's Search Filter button.
         /// </summary>
-        public string DescribeCriteria()
+        private string DescribeCriteria()
         {
             var lines = new List<string>
             {

@@ -22,6 +22,7 @@ namespace Xamarin.Forms.Platform.Android
         ModalNavigation modals;
         Page shownMainPage;
         readonly ConditionalWeakTable<TabbedPage, object> watchedTabs = new ConditionalWeakTable<TabbedPage, object>();
+        readonly ConditionalWeakTable<NavigationPage, object> watchedStacks = new ConditionalWeakTable<NavigationPage, object>();
         bool started;
         bool sleeping;
 
@@ -129,6 +130,30 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is VisualElement visual && !visual.IsPlatformEnabled)
                 visual.IsPlatformEnabled = true;
+            if (element is NavigationPage stack && !watchedStacks.TryGetValue(stack, out _))
+            {
+                watchedStacks.Add(stack, null);
+                // A page pushed on a shown stack appears over the one it covers; a popped page
+                // disappears and uncovers the one under it.
+                stack.Pushed += (s, e) =>
+                {
+                    if (!started || !IsShown(stack))
+                        return;
+                    var pages = stack.Navigation.NavigationStack;
+                    if (pages.Count > 1)
+                        pages[pages.Count - 2].SendDisappearing();
+                    e.Page.SendAppearing();
+                };
+                void Uncover(Page gone)
+                {
+                    if (!started || !IsShown(stack))
+                        return;
+                    gone?.SendDisappearing();
+                    stack.CurrentPage?.SendAppearing();
+                }
+                stack.Popped += (s, e) => Uncover(e.Page);
+                stack.PoppedToRoot += (s, e) => Uncover((e as PoppedToRootEventArgs)?.PoppedPages.LastOrDefault());
+            }
             if (element is TabbedPage tabs && !watchedTabs.TryGetValue(tabs, out _))
             {
                 watchedTabs.Add(tabs, null);
