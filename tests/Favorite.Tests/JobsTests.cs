@@ -150,6 +150,18 @@ namespace Favorite.Tests
             Assert.DoesNotContain("Prairie Memorial Hospital", screen);
             Assert.Contains("button: Edit Search", screen);
         }
+
+        [Fact]
+        public void SubmittalRowsShowTheDetailsOfEachOrderType()
+        {
+            using var phone = SignedIn();
+
+            var screen = phone.Run("tap Jobs", "tap Submittals");
+
+            Assert.Equal(Row(screen, "Decatur, IL"), Row(screen, "Full Time, Day"));
+            Assert.Equal(Row(screen, "Illinois River Health"), Row(screen, "13 weeks, Evening"));
+            Assert.Equal(Row(screen, "Peoria, IL"), Row(screen, "Medical/Surgical"));
+        }
     }
 
     /// <summary>The rules the job screens rest on, through the app's own view models.</summary>

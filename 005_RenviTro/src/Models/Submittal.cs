@@ -42,6 +42,16 @@ namespace RenviTro.Models
         public string ClassName { get; set; }
         public string PositionType { get; set; }
         public string Comment { get; set; }
+        public byte? Weeks { get; set; }
+        public string Shifts { get; set; }
+
+        // Row texts of the Submittals list templates (AssignmentsPage).
+        public string StartDateTimeFormatted => StartDateTime.ToString("M/d/yyyy");
+        public string Classes => ClassName;
+        public string Areas => AreaName;
+        public string CityState => JoinText(City, State);
+        public string WeeksAndShifts => JoinText(Weeks.HasValue ? $"{Weeks} weeks" : null, Shifts);
+        public string PositionTypeAndShifts => JoinText(PositionType, Shifts);
 
         public SubmittalItem()
         {
@@ -62,6 +72,10 @@ namespace RenviTro.Models
             ClassName = match.ClassName;
             PositionType = match.PositionType;
             Comment = match.Comment;
+            Weeks = match.ContractLength;
+            Shifts = match.Shifts;
         }
+
+        static string JoinText(params string[] parts) => string.Join(", ", parts.Where(p => !string.IsNullOrWhiteSpace(p)));
     }
 }
