@@ -27,9 +27,9 @@ namespace Favorite.Droid.Services
             
             var runningTask = placesClient.FindAutocompletePredictions(request).AddOnSuccessListener(handler).AddOnFailureListener(handler);
 
-            // Polls every millisecond until the Play Services task finishes, so the handler has
-            // filled in the response before it is returned.
-            while(!runningTask.IsComplete)
+            // Polls every millisecond until a listener has filled in the response (the task reports
+            // complete before its listeners run), so the handler's answer is what is returned.
+            while(!runningTask.IsComplete || handler.AutoCompleteResponse.Status == null)
             {
                 await Task.Delay(1);
             }
