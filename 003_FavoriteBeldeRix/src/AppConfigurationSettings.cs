@@ -21,7 +21,7 @@ namespace Favorite.BeldeRix
 
         public string iOSAppCenterToken => "IOS_APPCENTER_APP_SECRET";
 
-        public string CustomerServiceNumber => "+1 (555) 010-0100";
+        public string CustomerServiceNumber => "1 (555) 010-0100";
 
         public string LoginTag => "Username";
 

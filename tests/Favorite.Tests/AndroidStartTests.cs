@@ -23,6 +23,17 @@ namespace Favorite.Tests
         }
 
         [Fact]
+        public void NotificationWithoutDataTappedInTheTrayOpensTheCalendar()
+        {
+            using var phone = DeviceSession.Start();
+            phone.LogIn();
+
+            var screen = phone.Run("sleep", "push {\"notification\":{\"title\":\"Favorite\",\"body\":\"Your schedule changed\"}}", "open 1", "wait 500");
+
+            Assert.Contains("HomeTabbedPage > CalendarPage]", screen);
+        }
+
+        [Fact]
         public void MessageArrivingInTheBackgroundIsPostedUnderItsSendersId()
         {
             using var phone = DeviceSession.Start();

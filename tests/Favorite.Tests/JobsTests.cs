@@ -102,13 +102,19 @@ namespace Favorite.Tests
             // The calendar's Match shows the open shifts inside each availability.
             var screen = phone.Run("tap Match");
             Assert.Contains("Available 7:00 AM - 7:00 PM", screen);
-            phone.Run("tap " + Row(screen, "Decatur Regional Hospital"), "tap Select");
+            phone.Run("tap " + Row(screen, "Sangamon Valley Medical Center"), "tap " + Row(screen, "Decatur Regional Hospital"));
+
+            // Decatur's credential check fails (the influenza vaccine), so only Sangamon is booked.
+            screen = phone.Run("tap Select");
+            Assert.Contains("Health and Immunizations: Influenza Vaccine", screen);
             screen = phone.Run("tap Confirm");
 
             Assert.Contains("The following shifts have been booked:", screen);
-            Assert.Contains("Decatur Regional Hospital", screen);
-            Assert.Equal(3, phone.Server.Store.Order(8003).Int("Status"));
-            Assert.Contains(phone.Server.Store.All("Schedules"), s => s.Int("OrderId") == 8003);
+            Assert.Contains("Sangamon Valley Medical Center", screen);
+            Assert.DoesNotContain("Decatur Regional Hospital", screen);
+            Assert.Equal(3, phone.Server.Store.Order(8001).Int("Status"));
+            Assert.Contains(phone.Server.Store.All("Schedules"), s => s.Int("OrderId") == 8001);
+            Assert.Equal(1, phone.Server.Store.Order(8003).Int("Status"));
             Assert.Contains("CalendarPage", phone.Run("tap Done"));
         }
 
@@ -133,6 +139,19 @@ namespace Favorite.Tests
             Assert.Contains("ICU shifts near home", screen);
             Assert.DoesNotContain("Chicago contracts", screen);
             Assert.DoesNotContain(phone.Server.Store.All("SavedSearches"), s => s.Str("Name") == "Chicago contracts");
+        }
+
+        [Fact]
+        public void SavedSearchIsEditedWithoutAnError()
+        {
+            using var phone = SignedIn();
+
+            phone.Run("tap Jobs", "tap ICU shifts near home", "tap Edit Search", "tap Specialty", "tap Emergency", "tap Done");
+            var screen = phone.Run("tap Save", "wait 500");
+
+            Assert.Contains("[RootNavigationPage > SearchResultPage]", screen);
+            Assert.DoesNotContain("-- dialog", screen);
+            Assert.Equal(2, phone.Server.Store.All("SavedSearches").Single(s => s.Int("Id") == 701)["Areas"].AsArray().Count);
         }
 
         [Fact]

@@ -52,6 +52,17 @@ namespace Favorite.Tests
         }
 
         [Fact]
+        public void SupportCallDialsTheNumberWithOnePlus()
+        {
+            using var phone = DeviceSession.Start();
+
+            var screen = phone.Run("tap Having trouble logging in? Contact Support", "tap 9");
+
+            Assert.Contains("Call 1 (555) 010-0100", screen);
+            Assert.Contains("(opened in another app: tel:+1 (555) 010-0100)", screen);
+        }
+
+        [Fact]
         public void ChangePasswordSavesTheNewPassword()
         {
             using var phone = DeviceSession.Start();

@@ -116,7 +116,9 @@ namespace Favorite.Tests
             Assert.False(string.IsNullOrEmpty(sent.Str("SupervisorSignatureImageBytes")));
 
             phone.Run("back", "tap My Calendar");
-            Assert.Contains("Timecard Submitted", Open(phone, Yesterday));
+            screen = Open(phone, Yesterday);
+            Assert.Contains("Timecard Submitted", screen);
+            Assert.Contains("1 Rest Breaks, 1 Meal(s)", screen);
         }
 
         [Fact]

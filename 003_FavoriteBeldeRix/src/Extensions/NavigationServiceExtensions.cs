@@ -28,8 +28,8 @@ namespace Favorite.BeldeRix.Extensions
 
             // When the tabbed page is already the root, the stack is popped back to it instead of
             // being rebuilt, so the existing tabs keep their state and receive the parameters on
-            // return.
-            if (navigationService.GetRootPage() == "HomeTabbedPage")
+            // return. A caller that asks for a new root (a fresh App) gets the tabs rebuilt.
+            if (!isRootPage && navigationService.GetRootPage() == "HomeTabbedPage")
             {
                 return navigationService.GoBackToRootAsync(parametersBase);
             }

@@ -56,18 +56,20 @@ namespace Favorite.BeldeRix.ViewModels
 
         /// <summary>
         /// The recorded rest breaks and meals, e.g. "2 Rest Breaks, 1 Meal(s)"; empty when the
-        /// meal and break page was not used.
+        /// meal and break page was not used. The meals are a pending timecard's selected options,
+        /// or, where there are none, those that the timecard's activities hold.
         /// </summary>
         public string BreaksInfo
         {
             get
             {
                 var meals = (Timecard as PendingTimecard)?.SelectedMealOptions;
-                if (Timecard?.NumberOfBreaks == null && (meals == null || meals.Count == 0))
+                var mealCount = meals?.Count > 0 ? meals.Count : Timecard?.Activity?.Count(a => a.MealOptionDecodeValueID.HasValue) ?? 0;
+                if (Timecard?.NumberOfBreaks == null && mealCount == 0)
                 {
                     return string.Empty;
                 }
-                return $"{Timecard.NumberOfBreaks ?? 0} Rest Breaks, {meals?.Count ?? 0} Meal(s)";
+                return $"{Timecard.NumberOfBreaks ?? 0} Rest Breaks, {mealCount} Meal(s)";
             }
         }
 

@@ -191,12 +191,14 @@ namespace RenviTro.Models
         }
 
         /// <summary>
-        /// Marks the match as not bookable, with the reason shown in its row.
+        /// Marks the match as not bookable, with the reason shown in its row; a disabled match is
+        /// not selected.
         /// </summary>
         public void SetDisable(string reason)
         {
             DisabledReason = reason;
             IsDisabled = true;
+            IsSelected = false;
         }
 
         private void SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = null)

@@ -59,14 +59,14 @@ namespace RenviTro.Views
 
         /// <summary>
         /// Choosing another order type loads that type's search options, every criterion back
-        /// at "Any".
+        /// at "Any". A negative index (the picker's as the page goes away) is no order type.
         /// </summary>
         public int OrderTypeIndex
         {
             get => orderTypeIndex;
             set
             {
-                if (SetProperty(ref orderTypeIndex, value))
+                if (value >= 0 && SetProperty(ref orderTypeIndex, value))
                 {
                     City = null;
                     _ = LoadCriteria();
