@@ -1,5 +1,5 @@
 // Stands in for an Android phone: what its user does. Taps (buttons, tap gestures, toolbar items, list
-// rows, tabs, calendar dates), typing, pickers, switches, a finger stroke on a signature pad, answers to
+// rows, tabs, calendar dates), long presses, typing a key at a time, pickers, switches, a finger stroke on a signature pad, answers to
 // dialogs, files for the file picker, Back and Home, FCM pushes and the notification tray, and the
 // network switch; and the dialogs, loading dialog, toasts and tray shown over the page.
 using System;
@@ -25,7 +25,7 @@ namespace AndroidDevice
     public sealed partial class Device
     {
         public const string Help =
-            "commands: tap <n|text> | tap <calendar n> <yyyy-MM-dd|next|previous> | type <n|name> <text> | pick <n|name> <item>\n" +
+            "commands: tap <n|text> | tap <calendar n> <yyyy-MM-dd|next|previous> | hold <n|text> | type <n|name> <text> | pick <n|name> <item>\n" +
             "  date <n|name> <yyyy-MM-dd> | time <n|name> <HH:mm> | toggle <n|name> | sign <n> <x,y x,y ...>\n" +
             "  answer <button or item> | file <path> | back | push <json> | notifications | open <n>\n" +
             "  sleep | resume | offline | online | wait [ms] | screen | help | quit";
@@ -153,6 +153,7 @@ namespace AndroidDevice
                             Wait(TimeSpan.FromMilliseconds(ms));
                         break;
                     case "tap": TapCommand(rest); break;
+                    case "hold": HoldCommand(rest); break;
                     case "type": TypeCommand(rest); break;
                     case "pick": PickCommand(rest); break;
                     case "date": DateCommand(rest); break;
@@ -339,6 +340,13 @@ namespace AndroidDevice
                 case "signature":
                     throw new DeviceCommandException("draw on a signature pad with: sign " + target.Number + " <x,y x,y ...>");
             }
+            if (target.Item is Span span)
+            {
+                // The label's platform view finds the span under the finger.
+                foreach (var recognizer in span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    recognizer.SendTapped((View)target.Element);
+                return;
+            }
             switch (target.Element)
             {
                 case Button button:
@@ -379,6 +387,36 @@ namespace AndroidDevice
             throw new DeviceCommandException("[" + target.Number + "] cannot be tapped");
         }
 
+        /// <summary>A long press on what the target shows: the first of its views, itself first,
+        /// whose platform view answers a long click.</summary>
+        void HoldCommand(string rest)
+        {
+            NoDialogOpen();
+            var target = Find(rest.Trim().Trim('"'));
+            Enabled(target);
+            var root = target.Element is ViewCell cell ? cell.View : target.Element as VisualElement;
+            var views = root == null ? Enumerable.Empty<VisualElement>() : new[] { root }.Concat(((IElementController)root).Descendants().OfType<VisualElement>());
+            if (!views.Any(view => FormsPlatform.GetRenderer(view)?.NativeView?.PerformLongClick() == true))
+                throw new DeviceCommandException("[" + target.Number + "] does not answer a long press");
+        }
+
+        /// <summary>A phone gives the app its keys one at a time: after each, the app runs until no
+        /// request is under way and the UI thread has had nothing to do for a moment.</summary>
+        void KeyTurn()
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            var idle = System.Diagnostics.Stopwatch.StartNew();
+            while (idle.ElapsedMilliseconds < 50 && clock.Elapsed < options.Timeout)
+            {
+                int ran;
+                try { ran = Android.OS.Looper.MainLooper.RunPending(); }
+                catch (Exception e) { Crashed(e); ran = 1; }
+                if (ran > 0 || Network.InFlight > 0 || ScreenBuilder.IsLoading)
+                    idle.Restart();
+                Thread.Sleep(1);
+            }
+        }
+
         void TypeCommand(string rest)
         {
             NoDialogOpen();
@@ -407,7 +445,10 @@ namespace AndroidDevice
                 native.RequestFocus();
                 native.Text = "";
                 foreach (var key in words)
+                {
                     native.Text = (native.Text ?? "") + key;
+                    KeyTurn();
+                }
                 native.ClearFocus();
                 return;
             }
@@ -417,7 +458,10 @@ namespace AndroidDevice
                 case InputView input:
                     input.Text = "";
                     foreach (var key in words)
+                    {
                         input.Text = (input.Text ?? "") + key;
+                        KeyTurn();
+                    }
                     break;
             }
             element.Unfocus();

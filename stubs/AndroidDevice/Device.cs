@@ -1,11 +1,13 @@
 // Stands in for an Android phone: the phone itself, for the console program and the tests. It starts
 // the replacement server (unless FAVORITE_SERVER points elsewhere), launches the app's MainLauncher
-// activity, keeps all activity and page work on one UI thread that it pumps (the main Looper), runs
-// the user's commands there and answers each with the screen as text once the app has settled.
+// activity in the phone's locale (en-US), keeps all activity and page work on one UI thread that it
+// pumps (the main Looper), runs the user's commands there and answers each with the screen as text
+// once the app has settled.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -124,6 +126,8 @@ namespace AndroidDevice
             Directory.CreateDirectory(dataDirectory);
             Environment.SetEnvironmentVariable("FAVORITE_DEVICE_DATA", dataDirectory);
 
+            // The phone's locale: the agency's, US English.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
             LoadApp(options.AppAssembly);
             Screen = UiThread.Invoke(() =>
             {

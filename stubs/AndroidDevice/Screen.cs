@@ -380,6 +380,9 @@ namespace AndroidDevice
                         Line(OneLine(words));
                         lastLabel = OneLine(words);
                     }
+                    // A span with a tap gesture is a link of its own.
+                    foreach (var span in label.FormattedText?.Spans.Where(x => x.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? Enumerable.Empty<Span>())
+                        Control("link", label, OneLine(span.Text), null, primary: true).Item = span;
                     return true;
                 case Image image:
                     if (tap != null)

@@ -31,7 +31,8 @@ namespace StaffingApiServer
                 });
             });
 
-            // Forgot password: the address must belong to an account; the reply is a bare true.
+            // Forgot password: the address must belong to an account; the reply is an envelope of
+            // true whose ErrorMsg is the message for the user.
             app.MapMethods("api/userlogins/password/reset", PostOrPut, async (HttpContext ctx) =>
             {
                 var body = await ctx.Body();
@@ -40,7 +41,9 @@ namespace StaffingApiServer
                                                            || string.Equals(u.Str("Username"), email?.Trim(), StringComparison.OrdinalIgnoreCase));
                 if (user == null) return Reply.Error(404, "No account was found for that email address.");
                 s.A("PasswordResets").Add(new JsonObject { ["Username"] = user.Str("Username"), ["RequestedAt"] = Store.Local(DateTime.Now) });
-                return Reply.Json(true);
+                var answer = Reply.Envelope(null, 0, true);
+                answer["ErrorMsg"] = "An email with a link to reset your password has been sent to " + user.Str("Email") + ".";
+                return Reply.Json(answer);
             });
 
             // Change password of the signed-in user.

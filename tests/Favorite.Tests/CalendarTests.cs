@@ -69,7 +69,7 @@ namespace Favorite.Tests
 
             Assert.Contains("(Today)", Row(screen, Day(0)));
             Assert.Contains("Prairie Memorial Hospital", Row(screen, Day(0)));
-            Assert.Contains("00:00 - 23:59\n  Available", Row(screen, Day(2)));
+            Assert.Contains("12:00\u202FAM - 11:59\u202FPM\n  Available", Row(screen, Day(2)));
             Assert.Contains("Unavailable", Row(screen, Day(12)));
             Assert.DoesNotContain("Prairie Memorial Hospital", Row(screen, Day(2)));
 
@@ -106,7 +106,7 @@ namespace Favorite.Tests
 
             var screen = phone.Run("tap Refresh");
 
-            Assert.Contains("10:00 - 14:00\n  Available", Row(screen, Day(7)));
+            Assert.Contains("10:00\u202FAM - 2:00\u202FPM\n  Available", Row(screen, Day(7)));
             Assert.DoesNotContain("-- dialog", screen);
         }
 
@@ -139,9 +139,9 @@ namespace Favorite.Tests
             screen = phone.Run("tap 1 " + Iso(Day(7)), "time Hours 08:00", "tap Save & Add More");
             Assert.Contains("Availability Added:\n• " + Day(7).ToString("MM/dd/yyyy") + " @ 07:00", screen);
             phone.Run("answer OK", "back");
-            screen = Until(phone, "07:00 - 15:00\n  Available");
+            screen = Until(phone, "7:00\u202FAM - 3:00\u202FPM\n  Available");
 
-            Assert.Contains("07:00 - 15:00\n  Available", Row(screen, Day(7)));
+            Assert.Contains("7:00\u202FAM - 3:00\u202FPM\n  Available", Row(screen, Day(7)));
             Assert.Single(phone.Server.Store.All("Availabilities"), a => a.Date("Start") == Day(7).AddHours(7) && a.Date("End") == Day(7).AddHours(15));
         }
 
@@ -155,8 +155,8 @@ namespace Favorite.Tests
             screen = phone.Run("time \"Start Time\" 10:00", "tap Save & Add More");
             Assert.Contains("Availability updated:\n " + Day(7).ToString("MM/dd/yyyy") + " @ 10:00", screen);
             phone.Run("answer OK", "back");
-            screen = Until(phone, "10:00 - 18:00\n  Available");
-            Assert.Contains("10:00 - 18:00\n  Available", Row(screen, Day(7)));
+            screen = Until(phone, "10:00\u202FAM - 6:00\u202FPM\n  Available");
+            Assert.Contains("10:00\u202FAM - 6:00\u202FPM\n  Available", Row(screen, Day(7)));
 
             phone.Run("tap " + RowNumber(screen, Day(7)), "tap Delete");
             Assert.Contains("Are you sure you want to delete the availability for " + Day(7).ToString("MM/dd/yyyy") + "?", phone.Screen);
@@ -182,10 +182,10 @@ namespace Favorite.Tests
                 "tap Start Time", "time 06:00", "tap Duration", "time 08:00",
                 "pick Area Intensive Care", "pick Class RN", "pick \"Cost Center\" ICU-4W - ICU 4 West");
             phone.Run("tap Create Shift");
-            var screen = Until(phone, "06:00 - 14:00");
+            var screen = Until(phone, "6:00\u202FAM - 2:00\u202FPM");
 
             Assert.Contains("HomeTabbedPage > CalendarPage]", screen);
-            Assert.Contains("06:00 - 14:00", Row(screen, day));
+            Assert.Contains("6:00\u202FAM - 2:00\u202FPM", Row(screen, day));
             Assert.Single(phone.Server.Store.All("Schedules"), s => s.Date("Start") == day.AddHours(6) && s.Dec("Hours") == 8);
         }
 
@@ -200,10 +200,10 @@ namespace Favorite.Tests
             screen = phone.Run("tap " + CalendarNumber(screen) + " " + Iso(Day(7)), "tap Save");
             Assert.Contains("Contract Schedules Added:\n• " + Day(7).ToString("MM/dd/yyyy") + " @ 07:00", screen);
             phone.Run("answer OK");
-            screen = Until(phone, "] row:\n  " + Day(7).ToString("d MMM") + "\n  " + Day(7).ToString("ddd") + "\n  07:00 - 19:00");
+            screen = Until(phone, "] row:\n  " + Day(7).ToString("d MMM") + "\n  " + Day(7).ToString("ddd") + "\n  7:00\u202FAM - 7:00\u202FPM");
 
             Assert.Contains("HomeTabbedPage > CalendarPage]", screen);
-            Assert.Contains("07:00 - 19:00", Row(screen, Day(7)));
+            Assert.Contains("7:00\u202FAM - 7:00\u202FPM", Row(screen, Day(7)));
             Assert.Single(phone.Server.Store.All("Schedules"), s => s.Int("OrderId") == 9001 && s.Date("Start") == Day(7).AddHours(7));
         }
 

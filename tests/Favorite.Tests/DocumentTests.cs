@@ -120,7 +120,7 @@ namespace Favorite.Tests
         public void ARecognizedPhotoIsReviewedAndBecomesANewDocument()
         {
             using var phone = OnDocumentsTab();
-            var png = File("bls-card-2028-05-31.png", Convert.FromBase64String(
+            var png = File("acls-card-2028-05-31.png", Convert.FromBase64String(
                 "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC"));
 
             phone.Run("tap New Document", "answer Choose Photo");
@@ -128,12 +128,12 @@ namespace Favorite.Tests
 
             Assert.Contains("Document Recognition Review", screen);
             Assert.Contains("button: Certification", screen);
-            Assert.Contains("button: Basic Life Support", screen);
+            Assert.Contains("button: Advanced Cardiovascular Life Support", screen);
             Assert.Contains("Expiration Date:\n05/31/2028", screen);
 
             screen = phone.Run("tap Add As New Item");
-            Assert.Contains("New Item\nBasic Life Support", screen);
-            Assert.Contains("bls-card-2028-05-31.png", screen);
+            Assert.Contains("New Item\nAdvanced Cardiovascular Life Support", screen);
+            Assert.Contains("acls-card-2028-05-31.png", screen);
         }
 
         [Fact]
@@ -234,7 +234,7 @@ namespace Favorite.Tests
         {
             await using var app = await ApiApp.StartAsync();
             Assert.True((await app.Login.AuthenticateUser(app.UserName, app.Password)).isSuccess());
-            var info = Newtonsoft.Json.JsonConvert.SerializeObject(new AddProfileDocumentDto { Code = "PALS", CategoryTypeId = 2 });
+            var info = Newtonsoft.Json.JsonConvert.SerializeObject(new AddProfileDocumentDto { Code = "PALS", CategoryTypeId = 6 });
 
             var result = await app.Profile.NewDocument(app.Server.Store.ProfileId,
                 new Dictionary<string, byte[]> { { "pals.pdf", System.Text.Encoding.ASCII.GetBytes("%PDF-1.4") } },

@@ -52,8 +52,10 @@ namespace Favorite.Tests
             Assert.Contains("Illinois River Health", screen);
             Assert.DoesNotContain("Sangamon Valley Medical Center", screen);
 
-            // Contract in one city.
-            phone.Run("back", "pick \"Order Type\" Contract", "tap City", "type 1 Chic", "tap Chicago");
+            // Contract in one city: the list answers the whole term, not an earlier key's.
+            screen = phone.Run("back", "pick \"Order Type\" Contract", "tap City", "type 1 Chic");
+            Assert.DoesNotContain("Charlotte", screen);
+            phone.Run("tap Chicago");
             screen = phone.Run("tap Search");
             Assert.Contains("Lakeshore General Hospital", screen);
             Assert.DoesNotContain("Gateway Heart Institute", screen);

@@ -87,6 +87,21 @@ namespace Favorite.Tests
         }
 
         [Fact]
+        public void HoldingAConversationOrAMessageArchivesIt()
+        {
+            using var phone = DeviceSession.Start();
+            var screen = OpenMessages(phone);
+
+            screen = phone.Run("hold " + Row(screen, "Dana Whitfield"), "answer Archive");
+            Assert.DoesNotContain("Dana Whitfield", screen);
+            Assert.All(phone.Server.Store.All("Messages").Where(m => m.Int("ContactId") == 401), m => Assert.Equal(true, m.Bool("IsArchived")));
+
+            screen = phone.Run("tap " + Row(screen, "Marcus Cole"), "hold Thanks Marcus!", "answer Archive");
+            Assert.DoesNotContain("Thanks Marcus!", screen);
+            Assert.Equal(true, Message(phone, "Thanks Marcus!").Bool("IsArchived"));
+        }
+
+        [Fact]
         public void ThreadOpensReadsAndSendsAReplyButNotAnEmptyOne()
         {
             using var phone = DeviceSession.Start();

@@ -48,14 +48,15 @@ namespace Favorite.Tests
             var screen = phone.Run("tap More", "tap Federal W-4");
             Assert.Contains("Withholding Status:\nSingle or Married filing separately", screen);
 
-            phone.Run("tap Edit", "tap Head of Household", "type Deductions -50");
+            Assert.Contains("(opened in another app: https://www.irs.gov/pub/irs-pdf/fw4.pdf)", phone.Run("tap Edit", "tap W4 Deductions Worksheet"));
+            phone.Run("tap Head of Household", "type Deductions -50");
             screen = phone.Run("tap Save");
             Assert.Contains("-- dialog: Save W4 Information Error --\nAmounts can't be negative.", screen);
 
             screen = phone.Run("answer OK", "type Deductions 1500", "tap Save");
             Assert.Contains("[RootNavigationPage > FederalW4InformationPage]", screen);
             Assert.Contains("Withholding Status:\nHead of Household", screen);
-            Assert.Matches(@"Deductions:\n\D?1,500\.00\n", screen);
+            Assert.Contains("Deductions:\n$1,500.00\n", screen);
             Assert.Equal(1500m, phone.Server.Store.O("W4").Dec("AmountOfDeductions"));
         }
 

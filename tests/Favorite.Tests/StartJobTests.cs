@@ -44,7 +44,9 @@ namespace Favorite.Tests
 
             var screen = phone.Run("tap Forgot Password");
             Assert.Contains("Password Reset Request", screen);
-            phone.Run("type Email " + email, "tap Submit", "answer Ok");
+            screen = phone.Run("type Email " + email, "tap Submit");
+            Assert.Contains("An email with a link to reset your password has been sent to " + email + ".", screen);
+            phone.Run("answer Ok");
 
             Assert.Single(phone.Server.Store.All("PasswordResets"));
             Assert.Contains("[LoginPage]", phone.Screen);

@@ -61,8 +61,8 @@ namespace Favorite.Tests
             // Saved on the phone: the calendar opens the timecard with both activities.
             phone.Run("back", "back");
             screen = Open(phone, Yesterday);
-            Assert.Contains("[6] time: 18:00", screen);
-            Assert.Contains("[15] time: 19:30", screen);
+            Assert.Contains("[6] time: 6:00\u202FPM", screen);
+            Assert.Contains("[15] time: 7:30\u202FPM", screen);
             Assert.Contains("[16] picker: Telemetry", screen);
         }
 

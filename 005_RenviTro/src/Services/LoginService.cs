@@ -82,7 +82,8 @@ namespace RenviTro.Services
 
         public async Task<ApiReturnData<bool>> PasswordReset(string email)
         {
-            return await PostApiData<bool>(ApiEndpointInfo.GetPasswordResetUri(), new { Email = email }, false);
+            // An envelope: its ErrorMsg is the server's answer, shown on success too.
+            return await PostApiData<bool>(ApiEndpointInfo.GetPasswordResetUri(), new { Email = email }, false, ApiResponseFormat.FavoriteServices);
         }
 
         public async Task<ApiReturnData<AuthReturnData>> RegisterUser(FreelancerSignUp signupObj)

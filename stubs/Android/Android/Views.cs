@@ -48,6 +48,7 @@ namespace Android.Views
 
         public bool Focusable { get; set; }
         public bool Clickable { get; set; }
+        public bool LongClickable { get; set; }
         public bool Enabled { get; set; } = true;
         public bool HapticFeedbackEnabled { get; set; } = true;
         public bool VerticalScrollBarEnabled { get; set; } = true;
@@ -64,6 +65,7 @@ namespace Android.Views
         public int Height => Bottom - Top;
 
         public event EventHandler Click;
+        public event EventHandler<LongClickEventArgs> LongClick;
         public event EventHandler<LayoutChangeEventArgs> LayoutChange;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
@@ -77,6 +79,17 @@ namespace Android.Views
                 return false;
             handlers(this, EventArgs.Empty);
             return true;
+        }
+
+        /// <summary>Runs the long-click handlers, as a long press does; true if one handled it.</summary>
+        public bool PerformLongClick()
+        {
+            var handlers = LongClick;
+            if (handlers == null)
+                return false;
+            var args = new LongClickEventArgs(true);
+            handlers(this, args);
+            return args.Handled;
         }
 
         public bool RequestFocus()
@@ -144,6 +157,18 @@ namespace Android.Views
 
             public bool HasFocus { get; }
         }
+
+        public class LongClickEventArgs : EventArgs
+        {
+            public LongClickEventArgs(bool handled) { Handled = handled; }
+
+            public bool Handled { get; set; }
+        }
+    }
+
+    public class ViewGroup : View
+    {
+        public ViewGroup(Context context) : base(context) { }
     }
 }
 

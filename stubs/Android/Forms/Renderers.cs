@@ -2,7 +2,9 @@
 // from the app's calls. A renderer is made with the activity as its context; SetElement creates
 // the native Control inside OnElementChanged, before a subclass's override goes on. The text
 // renderers keep the native text and the element's Text, IsFocused and placeholder in step; the
-// time and picker renderers open the Android dialogs on a tap.
+// time and picker renderers open the Android dialogs on a tap. A renderer hands its views to the
+// element's platform effects (Container, and Control where it has one); a view with effects and no
+// renderer of its own gets the default one.
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -10,6 +12,7 @@ using Xamarin.Forms.Internals;
 using AColor = Android.Graphics.Color;
 using AContext = Android.Content.Context;
 using AView = Android.Views.View;
+using AViewGroup = Android.Views.ViewGroup;
 using AEditText = Android.Widget.EditText;
 using AListView = Android.Widget.ListView;
 using AAlertDialog = Android.App.AlertDialog;
@@ -69,13 +72,23 @@ namespace Xamarin.Forms.Platform.Android
         /// sets its element; null when no renderer is registered for the element's type.</summary>
         public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, AContext context)
         {
-            var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, context);
+            var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, context)
+                ?? (element is View && element.Effects.Count > 0 ? new DefaultRenderer(context) : null);
             renderer?.SetElement(element);
             return renderer;
         }
     }
 
-    public abstract class VisualElementRenderer<TElement> : AView, IVisualElementRenderer where TElement : VisualElement
+    public abstract class PlatformEffect : PlatformEffect<AViewGroup, AView>
+    {
+    }
+
+    public class DefaultRenderer : VisualElementRenderer<View>
+    {
+        public DefaultRenderer(AContext context) : base(context) { }
+    }
+
+    public abstract class VisualElementRenderer<TElement> : AViewGroup, IVisualElementRenderer, IEffectControlProvider where TElement : VisualElement
     {
         protected VisualElementRenderer(AContext context) : base(context) { }
 
@@ -100,6 +113,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 old.PropertyChanged -= OnElementPropertyChanged;
                 Platform.SetRenderer(old, null);
+                ((IElementController)old).EffectControlProvider = null;
             }
             Element = element;
             if (element != null)
@@ -108,6 +122,17 @@ namespace Xamarin.Forms.Platform.Android
                 Platform.SetRenderer(element, this);
             }
             OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
+            if (element != null)
+                ((IElementController)element).EffectControlProvider = this;
+        }
+
+        void IEffectControlProvider.RegisterEffect(Effect effect)
+        {
+            if (effect is PlatformEffect platformEffect)
+            {
+                platformEffect.SetContainer(this);
+                platformEffect.SetControl(NativeView == this ? null : NativeView);
+            }
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) => ElementChanged?.Invoke(this, e);
@@ -120,6 +145,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Element.PropertyChanged -= OnElementPropertyChanged;
                 Platform.SetRenderer(Element, null);
+                ((IElementController)Element).EffectControlProvider = null;
             }
             base.Dispose(disposing);
         }
