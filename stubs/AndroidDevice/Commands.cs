@@ -1,7 +1,8 @@
 // Stands in for an Android phone: what its user does. Taps (buttons, tap gestures, toolbar items, list
-// rows, tabs, calendar dates), long presses, typing a key at a time, pickers, switches, a finger stroke on a signature pad, answers to
-// dialogs, files for the file picker, Back and Home, FCM pushes and the notification tray, and the
-// network switch; and the dialogs, loading dialog, toasts and tray shown over the page.
+// rows, tabs, calendar dates), long presses, typing a key at a time, pickers, switches, a finger
+// stroke on a signature pad, answers to dialogs, files for the file picker, Back and Home, FCM pushes
+// and the notification tray, and the network switch; and the dialogs, loading dialog, toasts and tray
+// shown over the page.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -408,10 +409,7 @@ namespace AndroidDevice
             var idle = System.Diagnostics.Stopwatch.StartNew();
             while (idle.ElapsedMilliseconds < 50 && clock.Elapsed < options.Timeout)
             {
-                int ran;
-                try { ran = Android.OS.Looper.MainLooper.RunPending(); }
-                catch (Exception e) { Crashed(e); ran = 1; }
-                if (ran > 0 || Network.InFlight > 0 || ScreenBuilder.IsLoading)
+                if (Pump() || Network.InFlight > 0 || ScreenBuilder.IsLoading)
                     idle.Restart();
                 Thread.Sleep(1);
             }

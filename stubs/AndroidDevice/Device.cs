@@ -249,19 +249,20 @@ namespace AndroidDevice
         static TimeSpan Max(TimeSpan a, TimeSpan b) => a > b ? a : b;
 
         /// <summary>Runs the due messages of the main looper; an exception from one is the app
-        /// crashing, kept and shown on the next screen.</summary>
-        void Pump()
+        /// crashing, kept and shown on the next screen. True if any message ran.</summary>
+        bool Pump()
         {
+            bool ran = false;
             while (true)
             {
                 try
                 {
-                    Looper.MainLooper.RunPending();
-                    return;
+                    return Looper.MainLooper.RunPending() > 0 || ran;
                 }
                 catch (Exception e)
                 {
                     Crashed(e);
+                    ran = true;
                 }
             }
         }
