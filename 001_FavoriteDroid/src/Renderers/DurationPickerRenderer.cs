@@ -32,6 +32,9 @@ namespace Favorite.Droid.Renderers
         {
             base.OnElementChanged(e);
 
+            if (e.OldElement is DurationPicker oldElement)
+                oldElement.OnShowPicker -= TextField_Click;
+
             if (!(Element is DurationPicker element))
                 return;
 
@@ -52,14 +55,15 @@ namespace Favorite.Droid.Renderers
                 _TextField.LayoutChange += OnLayoutChanged;
                 _TextField.Click += TextField_Click;
 
-                // Lets shared code open the dialog through the element's OnShowPicker event as
-                // well as by a tap.
-                element.OnShowPicker += TextField_Click;
                 element.Format = GetFormat(element.Time);
                 _TextField.Text = GetDurationText(element.Time);
 
                 SetNativeControl(_TextField);
             }
+
+            // Lets shared code open the dialog through the element's OnShowPicker event as
+            // well as by a tap.
+            element.OnShowPicker += TextField_Click;
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
