@@ -22,9 +22,20 @@ namespace Favorite.Droid.Renderers
 
         public ExtendedEditorRenderer(Context context) : base(context) { }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Element != null)
+                Element.TextChanged -= OnTextChanged;
+
+            base.Dispose(disposing);
+        }
+
         protected override void OnElementChanged(ElementChangedEventArgs<Editor> e)
         {
             base.OnElementChanged(e);
+
+            if (e.OldElement != null)
+                e.OldElement.TextChanged -= OnTextChanged;
 
             var editText = Control;
             if (editText == null)
