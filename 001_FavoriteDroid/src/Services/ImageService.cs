@@ -151,7 +151,7 @@ namespace Favorite.Droid.Services
             if (currentLength >= 2000)
                 return (currentLength - 1000);
 
-            return (currentLength - 250);
+            return 250;
         }
         public async Task Save(FileDataDto newPacket)
         {
