@@ -513,6 +513,18 @@ namespace Favorite.BeldeRix
 					return;
 				}
 
+				// The user is already on the login page, so there is nothing to tear down or
+				// redirect.
+				if (NavigationService.GetRootPage().Equals("LoginPage"))
+				{
+					lock (acrDialogLock)
+					{
+						AcrDialogService.RejectDialog = false;
+					}
+
+					return;
+				}
+
 				// Navigation is blocked from here until NavigateToLogin below, so other pages
 				// cannot navigate away during the cleanup.
 				NavigationService.StopNavigate();
@@ -525,13 +537,6 @@ namespace Favorite.BeldeRix
 
 			Device.BeginInvokeOnMainThread(async () =>
 			{
-				// The user is already on the login page, so there is nothing to tear down or
-				// redirect.
-				if (NavigationService.GetRootPage().Equals("LoginPage"))
-				{
-					return;
-				}
-
 				try
 				{
 					// Find nav stack page's viewmodel and destroy it.
