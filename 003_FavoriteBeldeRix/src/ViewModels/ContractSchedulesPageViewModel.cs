@@ -398,7 +398,9 @@ namespace Favorite.BeldeRix.ViewModels
                     .Select(c => c.Worksites.Where(ws => ws.WorksiteId == order.WorksiteId)).SelectMany(x => x).ToList();
                     Worksites.Clear();
                     foreach (Worksite ws in worksites) Worksites.Add(ws);
+                    WorksiteId = null;
                     WorksiteSelectedItem = worksites != null && worksites.Count == 1 ? worksites[0] : null;
+                    if (WorksiteSelectedItem == null) ResetCostCenter();
                 }
 
                 Classes.Clear();
