@@ -248,11 +248,11 @@ namespace Favorite.BeldeRix.ViewModels
 		/// <summary>
 		/// Filters are cumulative prefix matches, case-insensitive: first name "jo" and last name
 		/// "sm" keep only supervisors matching both. Blank fields do not filter. Requires
-		/// AllSupervisors to be loaded.
+		/// AllSupervisors to be loaded; until then nothing is suggested.
 		/// </summary>
 		private void CalculateAutoCompleteOptions()
 		{
-			var displayedSupervisors = new List<SupervisorInfo>(AllSupervisors);
+			var displayedSupervisors = new List<SupervisorInfo>(AllSupervisors ?? new List<SupervisorInfo>());
 
 			if (!string.IsNullOrWhiteSpace(this.FirstName))
 			{
