@@ -187,18 +187,18 @@ namespace Favorite.BeldeRix.ViewModels
             switch (Device.RuntimePlatform)
             {
                 case Device.Android:
-                    url = "https://maps.google.com/?q=" + AddressLine1 + "," + AddressLine2;
+                    url = "https://maps.google.com/?q=";
                     break;
                 case Device.iOS:
-                    url = "https://maps.apple.com/?q=" + AddressLine1 + "," + AddressLine2;
+                    url = "https://maps.apple.com/?q=";
                     break;
                 default:
                     throw new PlatformNotSupportedException();
             }
 
-            // Escaping is done after concatenation, so spaces and other characters in the address
+            // The address is escaped as query data, so spaces and other characters in the address
             // become URI-safe.
-            url = Uri.EscapeUriString(url);
+            url = url + Uri.EscapeDataString(AddressLine1 + "," + AddressLine2);
             Launcher.OpenAsync(url);
         }
     }
