@@ -211,6 +211,10 @@ namespace RenviTro.Controls
                 // Set before the toggles are removed, so the button icon is switched to
                 // expand_less first.
                 IsDetailVisible = true;
+                if (Details != null)
+                {
+                    Details.IsVisible = true;
+                }
                 headerGrid.GestureRecognizers.Remove(toggleGestureRecognizer);
                 toggleBtn.Clicked -= Btn_Clicked;
                 toggleBtn.IsVisible = false;
