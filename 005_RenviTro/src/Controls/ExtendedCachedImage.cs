@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using FFImageLoading;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
@@ -38,8 +39,8 @@ namespace RenviTro.Controls
 
         protected override void SetupOnBeforeImageLoading(TaskParameter imageLoader)
         {
-            // Once the fallback is showing, every later source change is overwritten by the
-            // placeholder, because the flag is never cleared.
+            // While the fallback is showing, the flag is set; it is cleared when a different
+            // source is assigned.
             if (_isUsingErrorImage)
             {
                 // The image is the error placeholder, replace the source with the error placeholder again because the source change next
@@ -47,6 +48,14 @@ namespace RenviTro.Controls
             }
 
             base.SetupOnBeforeImageLoading(imageLoader);
+        }
+
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            if (propertyName == SourceProperty.PropertyName && Source != ErrorPlaceholder)
+                _isUsingErrorImage = false;
+
+            base.OnPropertyChanged(propertyName);
         }
 
         void OnImageLoadError(object sender, FFImageLoading.Args.ErrorEventArgs e)
