@@ -98,16 +98,22 @@ namespace RenviTro.Controls
             }
 
             // A null old value fails this pattern match, so the first change from empty to a time
-            // returns early here. The label for that case is updated by the Time setter instead.
+            // goes through the Time setter here, which updates the picker and the label.
             if (!(oldValue is TimeSpan oldTime))
             {
+                if (newValue is TimeSpan firstTime)
+                {
+                    view.Time = firstTime;
+                }
+
                 return;
             }
 
-            // Clearing Time to null also returns here, so the hidden picker keeps its last time
-            // and only SetLabelText in the setter shows the placeholder.
+            // Clearing Time to null shows the placeholder here, and the hidden picker keeps its
+            // last time.
             if (!(newValue is TimeSpan newTime))
             {
+                view.SetLabelText(null);
                 return;
             }
 
