@@ -52,8 +52,8 @@ namespace RenviTro.Models
             Area = schedule.Area[0].AreaCode;
             // Times are stored as strings and parsed back through the Display properties.
             // MealLength below relies on that round trip.
-            StartDateTime = schedule.StartDateTime.ToString();
-            EndDateTime = schedule.EndDateTime.ToString();
+            StartDateTime = Convert.ToString(schedule.StartDateTime, CultureInfo.InvariantCulture);
+            EndDateTime = Convert.ToString(schedule.EndDateTime, CultureInfo.InvariantCulture);
             CostCenter = schedule.CostCenterCd;
             // A missing account number becomes 0. A value outside int range is cast, not checked.
             CustomerNumber = schedule.MainAccountNumber.HasValue ? (int)schedule.MainAccountNumber.Value : 0;
