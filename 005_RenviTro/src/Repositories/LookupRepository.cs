@@ -48,8 +48,8 @@ namespace RenviTro.Repositories
                 // before it is cached, so a successful call always leaves a non-empty list.
                 if (CachedAreas == null || CachedAreas.Count == 0)
                 {
-                    // A null Data from the service passes the empty check in the helper, so
-                    // CachedAreas can become null and Success is reported with null data.
+                    // A null Data from the service also throws in the helper, so it is never
+                    // cached and Success is never reported with null data.
                     var areas = await GetLookupItems(this._lookupService.GetAreas);
                     CachedAreas = areas;
                 }
@@ -223,8 +223,7 @@ namespace RenviTro.Repositories
                     throw new Exception(apiResults.ErrorMsg);
                 }
 
-                // Null and empty are both treated as errors here, unlike the shared helpers, which
-                // let null through.
+                // Null and empty are both treated as errors here, as in the shared helpers.
                 if (apiResults.Data == null || apiResults.Data?.Count == 0)
                 {
                     throw new Exception("Lookup data was null or empty.");
@@ -282,8 +281,7 @@ namespace RenviTro.Repositories
         }
 
         /// <summary>
-        /// Throws on no connection, a service error or an empty list. A null result or null Data is
-        /// not caught by the Count check because the comparison with zero is false.
+        /// Throws on no connection, a service error or a null or empty list.
         /// </summary>
         private async Task<List<LookupItem>> GetLookupItems(Func<Task<ApiReturnData<List<LookupItem>>>> lookupFunc)
         {
@@ -299,9 +297,8 @@ namespace RenviTro.Repositories
                 throw new Exception(serviceResult.ErrorMsg);
             }
 
-            // For null Data, Count is null and null == 0 is false, so a null list is returned
-            // instead of throwing.
-            if (serviceResult?.Data?.Count == 0)
+            // Null and empty Data are both treated as errors.
+            if (serviceResult?.Data == null || serviceResult.Data.Count == 0)
             {
                 throw new Exception("Lookup data was null or empty.");
             }
@@ -326,7 +323,7 @@ namespace RenviTro.Repositories
                 throw new Exception(serviceResult.ErrorMsg);
             }
 
-            if (serviceResult?.Data?.Count == 0)
+            if (serviceResult?.Data == null || serviceResult.Data.Count == 0)
             {
                 throw new Exception("Lookup data was null or empty.");
             }
@@ -351,7 +348,7 @@ namespace RenviTro.Repositories
                 throw new Exception(serviceResult.ErrorMsg);
             }
 
-            if (serviceResult?.Data?.Count == 0)
+            if (serviceResult?.Data == null || serviceResult.Data.Count == 0)
             {
                 throw new Exception("Lookup data was null or empty.");
             }
