@@ -169,9 +169,9 @@ namespace RenviTro.Repositories
                         results.Data = null;
                         return results;
                     }
-                    // Unlike the client cache, nothing checks Data for null before adding, so a
-                    // null may be stored; the lookup above would then throw on it.
-                    WorksiteDtoCached.Add(apiResults.Data);
+                    // A null Data is not added, so the lookup above never meets a null entry.
+                    if (apiResults.Data != null)
+                        WorksiteDtoCached.Add(apiResults.Data);
                     results.Data = new Worksite(apiResults.Data);
                     results.Status = RepositoryResultStatus.Success;
                 }
