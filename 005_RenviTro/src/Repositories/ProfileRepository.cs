@@ -140,6 +140,7 @@ namespace RenviTro.Repositories
                         else
                         {
                             results.Data = new SearchFilter(apiResult.Data.PerDiemSavedSearches);
+                            results.Status = RepositoryResultStatus.Success;
                         }
                     }
                     else if (OrderTypeId == 2)
@@ -156,6 +157,7 @@ namespace RenviTro.Repositories
                         {
                           
                             results.Data = new SearchFilter(apiResult.Data.ContractSavedSearches);
+                            results.Status = RepositoryResultStatus.Success;
                         }
                     }
                     else if (OrderTypeId == 3)
@@ -169,6 +171,7 @@ namespace RenviTro.Repositories
                         else
                         {
                             results.Data = new SearchFilter(apiResult.Data.DirectHireSavedSearches);
+                            results.Status = RepositoryResultStatus.Success;
                         }
                     }
 
@@ -760,6 +763,12 @@ namespace RenviTro.Repositories
                     result.Data = true;
                     result.Status = RepositoryResultStatus.Success;
                 }
+                else
+                {
+                    result.ErrorMsg = Properties.Resource.NetworkErrorMessage;
+                    result.Status = RepositoryResultStatus.Failure;
+                    result.Data = false;
+                }
             }
             catch(Exception ex)
             {
@@ -814,6 +823,12 @@ namespace RenviTro.Repositories
                     result.Data = apiResult.Data;
                     result.Status = RepositoryResultStatus.Success;
                 }
+                else
+                {
+                    result.ErrorMsg = Properties.Resource.NetworkErrorMessage;
+                    result.Status = RepositoryResultStatus.Failure;
+                    result.Data = null;
+                }
             }
             catch(Exception ex)
             {
@@ -865,6 +880,12 @@ namespace RenviTro.Repositories
                     result.Data = apiResult.Data;
                     result.Status = RepositoryResultStatus.Success;
                 }
+                else
+                {
+                    result.ErrorMsg = Properties.Resource.NetworkErrorMessage;
+                    result.Status = RepositoryResultStatus.Failure;
+                    result.Data = null;
+                }
             }
             catch(Exception ex)
             {
@@ -904,6 +925,12 @@ namespace RenviTro.Repositories
 
                     result.Data = true;
                     result.Status = RepositoryResultStatus.Success;
+                }
+                else
+                {
+                    result.ErrorMsg = Properties.Resource.NetworkErrorMessage;
+                    result.Status = RepositoryResultStatus.Failure;
+                    result.Data = false;
                 }
             }
             catch(Exception ex)
