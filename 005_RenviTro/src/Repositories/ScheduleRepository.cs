@@ -502,13 +502,18 @@ namespace RenviTro.Repositories
                 isSynchronizing = true;
             }
 
-            // If InnerSynchronizeAsync throws, the flag below is never cleared. Every later call
-            // would then report AlreadySyncing.
-            results = await InnerSynchronizeAsync();
-
-            lock (syncLock)
+            // The flag is cleared in the finally block, so it is reset even when
+            // InnerSynchronizeAsync throws.
+            try
             {
-                isSynchronizing = false;
+                results = await InnerSynchronizeAsync();
+            }
+            finally
+            {
+                lock (syncLock)
+                {
+                    isSynchronizing = false;
+                }
             }
 
             return results;
