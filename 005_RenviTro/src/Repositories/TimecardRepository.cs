@@ -292,10 +292,10 @@ namespace RenviTro.Repositories
                 }
 
                 // Successfully connected to the timecard endpoint, but it wasn't successful. Show the error message from the server.
-                if (syncResult.Data == SyncResult.Offline)
+                if (syncResult.Data == SyncResult.Offline || syncResult.Data == SyncResult.AlreadySyncing)
                 {
-                    // ErrorFromServer leaves the timecard stored locally, so it is reported as
-                    // Cached rather than Failure.
+                    // ErrorFromServer, or another sync still running, leaves the timecard stored
+                    // locally, so it is reported as Cached rather than Failure.
                     result.Status = RepositoryResultStatus.Cached;
                     result.ErrorMsg = syncResult.ErrorMsg;
                     isComplete = true;
