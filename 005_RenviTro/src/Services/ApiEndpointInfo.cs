@@ -256,7 +256,7 @@ namespace RenviTro.Services
         public static Uri PerDiemSearchUri(SearchFilter Parameters)
         {
             var json = JsonConvert.SerializeObject(Parameters);
-            return new Uri(StaffingApiServer.EmployeeApiBaseUri, "perdiem/?q=" + json);
+            return new Uri(StaffingApiServer.EmployeeApiBaseUri, "perdiem/?q=" + Uri.EscapeDataString(json));
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace RenviTro.Services
         public static Uri ContractSearchUri(SearchFilter Parameters)
         {
             var json = JsonConvert.SerializeObject(Parameters);
-            return new Uri(StaffingApiServer.EmployeeApiBaseUri, "contract/?q=" + json);
+            return new Uri(StaffingApiServer.EmployeeApiBaseUri, "contract/?q=" + Uri.EscapeDataString(json));
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace RenviTro.Services
         public static Uri DirectHireSearchUri(SearchFilter Parameters)
         {
             var json = JsonConvert.SerializeObject(Parameters);
-            return new Uri(StaffingApiServer.EmployeeApiBaseUri, "directHire/?q=" + json);
+            return new Uri(StaffingApiServer.EmployeeApiBaseUri, "directHire/?q=" + Uri.EscapeDataString(json));
         }
 
         public static Uri ProposeToOrderUri(int orderId) => new(StaffingApiServer.EmployeeApiBaseUri, $"orders/{orderId}/propose");
