@@ -98,10 +98,10 @@ namespace RenviTro.Services
         {
             // Blocks the calling thread until the async read finishes. It returns an empty string
             // when no password is stored or the read fails.
-            get => GetValue(LoginPasswordKey, string.Empty).Result;
+            get => Task.Run(() => GetValue(LoginPasswordKey, string.Empty)).Result;
             // Blocks until the write completes. Because SetValue swallows its own errors, the
             // setter does not throw on a failed write.
-            set => SetValue(LoginPasswordKey, value).Wait();
+            set => Task.Run(() => SetValue(LoginPasswordKey, value)).Wait();
         }
     }
 }
