@@ -222,10 +222,10 @@ namespace RenviTro.ViewModels
 
         public void UpdateDataSource(IEnumerable<IDocumnet> iDataEnumerable, int documentExpiringOffsetDay)
         {
-            // The offset is stored before the background load so later delete handling uses the
+            // The offset is stored before the load so later delete handling uses the
             // current window.
             DocumentExpiringOffsetDay = documentExpiringOffsetDay;
-            Task.Run(() =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 OrginalItems.Clear();
                 if (iDataEnumerable == null) { return; }
@@ -233,7 +233,7 @@ namespace RenviTro.ViewModels
                 {
                     // Refresh is skipped per item and done once after the loop to avoid a rebuild
                     // for every document.
-                    AddNewDocumnet(pc, false);
+                    OrginalItems.Add(pc);
                 });
                 RefreshDisplaySource();
             });
