@@ -93,6 +93,7 @@ namespace RenviTro.ViewModels
                 if (IsButtonTapped) { return; } else { formModel.IsViewCall = true; IsButtonTapped = true; }
                 try
                 {
+                    SubType = null;
                     OpenDocumentDetailPage(formModel, ModeType.Edit);
                 }
                 finally { IsButtonTapped = false; formModel.IsViewCall = false; }
@@ -154,10 +155,13 @@ namespace RenviTro.ViewModels
                     RequiresLicense = newdc.RequiresLicense,
                     Name = newdc.Text,
                     Code = newdc.Code,
-                    ProfessionalClassificationId = newdc.IntKey,
                     CategoryTypeId = SubType.CategoryTypeId,
                     TranslationCodeId = newdc.TranslationCodeId,
                 };
+                if (SubType.RequiresClass)
+                {
+                    documentmodel.ProfessionalClassificationId = newdc.IntKey;
+                }
                 OpenDocumentDetailPage(documentmodel, ModeType.New);
             }
             catch
@@ -216,6 +220,7 @@ namespace RenviTro.ViewModels
                         }
                     }
             };
+            SubType = null;
             OpenDocumentDetailPage(documentmodel, ModeType.New);
         }
 
