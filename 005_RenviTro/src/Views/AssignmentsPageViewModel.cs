@@ -179,10 +179,20 @@ namespace RenviTro.Views
         }
 
         /// <summary>
-        /// Runs on a pool thread through Task.Run, so the saved-search list is reloaded without the
+        /// Posts to the main thread, so the saved-search list is reloaded without the
         /// progress dialog and the caller does not wait.
         /// </summary>
-        public void RefreshCalled() => Task.Run(async () => await SavedSearchLoad());
+        public void RefreshCalled() => Device.BeginInvokeOnMainThread(async () =>
+        {
+            try
+            {
+                await SavedSearchLoad();
+            }
+            catch (Exception ex)
+            {
+                ErrorService.BuildAndLogError(ex, "AssignmentsPageViewModel:RefreshCalled", null, 0, ErrorType.Error);
+            }
+        });
         public override async Task OnTabActivated(NavigationParameters parameters)
         {
             await PreLoad(parameters);
@@ -422,8 +432,13 @@ namespace RenviTro.Views
                 return;
             }
 
-            // SavedSearchId must have a value here, because .Value throws on an item that has
-            // none.
+            // An item without a SavedSearchId cannot be deleted, so the list is only reloaded.
+            if (!savedSearch.SavedSearchId.HasValue)
+            {
+                SavedSearchRefresh();
+                return;
+            }
+
             ProgressResult progressResult = await RunTaskWithProgressDialog(SavedSearchDelete, "Deleting Saved Search", savedSearch.SavedSearchId.Value);
 
             if (!progressResult.Success)
