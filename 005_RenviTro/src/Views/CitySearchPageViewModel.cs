@@ -156,9 +156,16 @@ namespace RenviTro.Views
 
         private async Task GetCitySearchResults()
         {
+            var term = SearchTerm;
             try
             {
-                var response = await CityRepository.GetCityListAsync(SearchTerm);
+                var response = await CityRepository.GetCityListAsync(term);
+
+                // A newer term or a cleared filter supersedes this search.
+                if (term != SearchTerm)
+                {
+                    return;
+                }
 
                 // A null response, an Error status or any non-blank ErrorMsg counts as a failure.
                 // All three go through the catch, so one path sets the error flags.
@@ -182,6 +189,10 @@ namespace RenviTro.Views
                 // The logging task is discarded, so the error state is shown without waiting for
                 // the log call.
                 _ = ErrorService.BuildAndLogError(exc, "CitySearchPageViewModel.GetCitySearchResults");
+                if (term != SearchTerm)
+                {
+                    return;
+                }
                 ErrorMessage = "A problem was encountered while searching for cities. Please try again.";
                 WasError = true;
                 ShowFilterEmptyState = false;
