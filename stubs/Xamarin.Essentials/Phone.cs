@@ -74,19 +74,22 @@ namespace Xamarin.Essentials
     /// <summary>The screen size in pixels.</summary>
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width, double height)
+        public DisplayInfo(double width, double height, double density)
         {
             Width = width;
             Height = height;
+            Density = density;
         }
 
+        /// <summary>Width and Height are in pixels; Density is pixels per device-independent unit.</summary>
         public double Width { get; }
         public double Height { get; }
+        public double Density { get; }
     }
 
     public static class DeviceDisplay
     {
         /// <summary>The phone's screen; the device may set another size.</summary>
-        public static DisplayInfo MainDisplayInfo { get; set; } = new DisplayInfo(1080, 1920);
+        public static DisplayInfo MainDisplayInfo { get; set; } = new DisplayInfo(1080, 1920, 2.625);
     }
 }

@@ -27,11 +27,11 @@ namespace Favorite.BeldeRix.Views
             }
 
             var main = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
-            // Each margin is half the scaled display size; for example, a height of 800 with a
-            // scale of 0.18 gives a bottom padding of 72.
-            var bottomPadding = (main.Height * _BottomScale) / 2;
-            var topPadding = (main.Height * _topScale) / 2;
-            var sidePadding = (main.Width * _leftRightScale) / 2;
+            // Each margin is half the scaled display size in device-independent units; for
+            // example, a height of 800 at density 1 with a scale of 0.18 gives a bottom padding of 72.
+            var bottomPadding = (main.Height / main.Density * _BottomScale) / 2;
+            var topPadding = (main.Height / main.Density * _topScale) / 2;
+            var sidePadding = (main.Width / main.Density * _leftRightScale) / 2;
             this.Padding = new Thickness(sidePadding, topPadding, sidePadding, bottomPadding);
         }
 

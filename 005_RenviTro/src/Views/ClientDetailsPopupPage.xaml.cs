@@ -29,10 +29,10 @@ namespace RenviTro.Views
             var displayInfo = DeviceDisplay.MainDisplayInfo;
 
             // Calculate popup padding
-            var topbottomPadding = displayInfo.Height * _topBottomScale / 2;
+            var topbottomPadding = displayInfo.Height / displayInfo.Density * _topBottomScale / 2;
             // Each scale is split across both opposite sides, so each side gets half. For example,
             // a width of 1080 at .08 gives 43.2 per side.
-            var leftrightPadding = displayInfo.Width * _leftRightScale / 2;
+            var leftrightPadding = displayInfo.Width / displayInfo.Density * _leftRightScale / 2;
 
             Padding = new Thickness(leftrightPadding, topbottomPadding);
         }
