@@ -109,6 +109,8 @@ namespace Favorite.Tests
             // Decatur's credential check fails (the influenza vaccine), so only Sangamon is booked.
             screen = phone.Run("tap Select");
             Assert.Contains("Health and Immunizations: Influenza Vaccine", screen);
+            // The flagged match cannot be tapped back into the booking.
+            phone.Run("tap " + Row(screen, "Decatur Regional Hospital"));
             screen = phone.Run("tap Confirm");
 
             Assert.Contains("The following shifts have been booked:", screen);

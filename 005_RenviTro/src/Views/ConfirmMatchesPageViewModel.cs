@@ -128,11 +128,11 @@ namespace RenviTro.Views
         }
 
         /// <summary>
-        /// Tapping is allowed only while IsDisabled is true.
+        /// Tapping is allowed only while IsDisabled is false.
         /// </summary>
         private bool CanExecute(Match match)
         {
-            return match.IsDisabled;
+            return !match.IsDisabled;
         }
 
         private void ItemTapped(Match match)
