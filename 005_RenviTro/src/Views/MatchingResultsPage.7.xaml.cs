@@ -12,6 +12,8 @@ namespace RenviTro.Views;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class MatchingResultsPage : ContentPage
 {
+    private bool _searchPageRemoved;
+
     public MatchingResultsPage(MatchingResultsViewModel viewModel)
     {
         BindingContext = viewModel;
@@ -31,9 +33,13 @@ public partial class MatchingResultsPage : ContentPage
 
     protected override void OnAppearing()
     {
-        // Removes the entry just below this page, so going back skips the search page. It assumes
-        // the stack holds at least two pages; with fewer, the index goes negative and throws.
-        Shell.Current.Navigation.RemovePage(Shell.Current.Navigation.NavigationStack[Shell.Current.Navigation.NavigationStack.Count - 2]);
+        // Removes the entry just below this page once, so going back skips the search page. It only
+        // does so when the stack holds at least two pages.
+        if (!_searchPageRemoved && Shell.Current.Navigation.NavigationStack.Count >= 2)
+        {
+            _searchPageRemoved = true;
+            Shell.Current.Navigation.RemovePage(Shell.Current.Navigation.NavigationStack[Shell.Current.Navigation.NavigationStack.Count - 2]);
+        }
 
         base.OnAppearing();
     }
