@@ -26,6 +26,9 @@ namespace Xamarin.Essentials
     {
         public static void BeginInvokeOnMainThread(Action action) =>
             Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
+
+        public static System.Threading.Tasks.Task InvokeOnMainThreadAsync(Action action) =>
+            Xamarin.Forms.Device.InvokeOnMainThreadAsync(action);
     }
 
     public readonly struct DevicePlatform : IEquatable<DevicePlatform>

@@ -260,7 +260,7 @@ namespace RenviTro.Views
                         MarkMessagesAsRead();
                     }
                     
-                    await Task.Run(() =>
+                    await MainThread.InvokeOnMainThreadAsync(() =>
                     {
                         // SingleOrDefault throws if the response holds more than one contact; that
                         // is caught below and the load reports failure.
@@ -438,16 +438,16 @@ namespace RenviTro.Views
         #region Commands
         private async void SendMessage()
         {
+            // Guards against a second send while one is awaiting, for example from a double
+            // tap.
+            if (_sendingMessage)
+            {
+                return;
+            }
+
+            _sendingMessage = true;
             try
             {
-                // Guards against a second send while one is awaiting, for example from a double
-                // tap.
-                if (_sendingMessage)
-                {
-                    return;
-                }
-
-                _sendingMessage = true;
 
                 if(string.IsNullOrWhiteSpace(NewMessageText))
                 {
@@ -572,6 +572,11 @@ namespace RenviTro.Views
         /// </summary>
         private async void ToggleViewArchivedMessages()
         {
+            if (_loadingMessages)
+            {
+                return;
+            }
+
             try
             {
                 // Skips the toggle while another load is running so two requests cannot race on
@@ -603,6 +608,11 @@ namespace RenviTro.Views
         /// </summary>
         private async void LoadNextPage()
         {
+            if (!EnableInfiniteScroll || _loadingMessages)
+            {
+                return;
+            }
+
             try
             {
                 if (EnableInfiniteScroll && !_loadingMessages)
@@ -611,7 +621,11 @@ namespace RenviTro.Views
                     // Advances by a full page before loading; ArchiveMessage and SendMessage
                     // adjust _offset by one to keep it aligned.
                     _offset += _limit;
-                    await LoadMessagesForThreadAsync();
+                    var result = await LoadMessagesForThreadAsync();
+                    if (!result.Success)
+                    {
+                        _offset -= _limit;
+                    }
                 }
             }
             catch (Exception ex)
@@ -628,6 +642,11 @@ namespace RenviTro.Views
         /// </summary>
         private async void RefreshMessages()
         {
+            if (_loadingMessages)
+            {
+                return;
+            }
+
             try
             {
                 if (!_loadingMessages)
