@@ -71,8 +71,12 @@ namespace Favorite.Tests
             phone.LogIn();
 
             phone.Run("tap More", "tap Change Password");
+            // A new password changed after it was confirmed no longer matches.
             var screen = phone.Run("type \"Current Password\" " + phone.Password, "type \"New Password\" Changed#2025",
-                "type \"Confirm Password\" Changed#2025", "tap Save");
+                "type \"Confirm Password\" Changed#2025", "type \"New Password\" Other#2025", "tap Save");
+            Assert.Contains("Please check that all required fields have been completed.", screen);
+
+            screen = phone.Run("answer OK", "type \"New Password\" Changed#2025", "tap Save");
 
             Assert.Contains("(toast: Changes Saved)", screen);
             Assert.Equal("Changed#2025", phone.Server.Store.All("Users").First().Str("Password"));

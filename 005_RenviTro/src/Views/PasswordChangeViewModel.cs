@@ -183,8 +183,9 @@ namespace RenviTro.Views
             NewPassword.Validate();
             ConfirmPassword.Validate();
 
-            // HasMatchingPasswords is set only by the confirm-field handler; if the confirm field
-            // never changes it stays at its initial true.
+            // HasMatchingPasswords is recomputed here from both fields, so later edits to the new
+            // password are taken into account.
+            HasMatchingPasswords = NewPassword.Value == ConfirmPassword.Value;
             return OldPassword.IsValid && NewPassword.IsValid && ConfirmPassword.IsValid && HasMatchingPasswords;
         }
 
