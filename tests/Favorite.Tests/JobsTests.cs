@@ -233,8 +233,8 @@ namespace Favorite.Tests
         [Fact]
         public void ChoosingAnOverlappingPerDiemShiftDropsTheEarlierChoice()
         {
-            Match day = Shift(1, 1, 7, 12), evening = Shift(2, 1, 15, 8), night = Shift(3, 1, 19, 12);
-            var results = Results(1, new[] { day, evening, night }, new JobDialogs(), new Navigation());
+            Match day = Shift(1, 1, 7, 12), evening = Shift(2, 1, 15, 8), night = Shift(3, 1, 19, 12), wide = Shift(4, 1, 14, 10);
+            var results = Results(1, new[] { day, evening, night, wide }, new JobDialogs(), new Navigation());
 
             results.ItemTappedCommand.Execute(day);
             results.ItemTappedCommand.Execute(night);
@@ -246,6 +246,11 @@ namespace Favorite.Tests
             Assert.True(evening.IsSelected);
             Assert.False(day.IsSelected);
             Assert.False(night.IsSelected);
+
+            // A shift that starts before and ends after the chosen one overlaps it too.
+            results.ItemTappedCommand.Execute(wide);
+            Assert.True(wide.IsSelected);
+            Assert.False(evening.IsSelected);
         }
 
         [Fact]

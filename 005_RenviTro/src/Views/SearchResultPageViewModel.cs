@@ -402,7 +402,8 @@ namespace RenviTro.Views
 
         /// <summary>
         /// Matches from the same order never conflict. Otherwise they conflict when the new start
-        /// falls in [old start, old end) or the new end falls in (old start, old end]. Example: old
+        /// falls in [old start, old end), the new end falls in (old start, old end], or the new
+        /// match starts before and ends after the old one. Example: old
         /// 08:00-12:00 and new 11:00-15:00 conflict, while new 12:00-16:00 does not, because
         /// back-to-back shifts are allowed.
         /// </summary>
@@ -411,6 +412,7 @@ namespace RenviTro.Views
             return newMatch.OrderId != oldMatch.OrderId && (
                 (newMatch.StartDateTime >= oldMatch.StartDateTime && newMatch.StartDateTime < oldMatch.EndDateTime)
                 || (newMatch.EndDateTime > oldMatch.StartDateTime && newMatch.EndDateTime <= oldMatch.EndDateTime)
+                || (newMatch.StartDateTime < oldMatch.StartDateTime && newMatch.EndDateTime > oldMatch.EndDateTime)
             );
         }
         #endregion
