@@ -200,9 +200,9 @@ namespace RenviTro.Views
             {
                 if (!_modalClosingWasInvoked && !_modalWasCancelled)
                 {
-                    // Reads DisplayedListItems, so with a filter active only the selected items
-                    // still visible are returned, unlike Done.
-                    SelectionListPageConfig.HandleModalClosing?.Invoke(DisplayedListItems.Where(x => x.Selected).ToList());
+                    // Reads the full list, so items hidden by the filter but selected are still
+                    // returned, as with Done.
+                    SelectionListPageConfig.HandleModalClosing?.Invoke(_allListItems.Where(x => x.Selected).ToList());
                 }
             }
             await base.OnNavigatedFrom(parameters);
