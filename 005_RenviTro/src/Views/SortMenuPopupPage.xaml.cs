@@ -21,13 +21,13 @@ namespace RenviTro.Views
         {
             InitializeComponent();
 
-            // Height and Width come in physical pixels, so a 1920-pixel-high screen gives 192
-            // bottom and 65.28 top padding.
+            // Height and Width come in physical pixels and are divided by Density, so a 1920-pixel-high
+            // screen at density 1 gives 192 bottom and 65.28 top padding.
             var mainDisplayInfo = DeviceDisplay.MainDisplayInfo;
-            var bottomSize = (mainDisplayInfo.Height * _bottomScale) / 2;
-            var topSize = (mainDisplayInfo.Height * _topScale) / 2;
-            var leftSize = (mainDisplayInfo.Width * _leftScale) / 2;
-            var rightSize = (mainDisplayInfo.Width * _rightScale) / 2;
+            var bottomSize = (mainDisplayInfo.Height * _bottomScale) / 2 / mainDisplayInfo.Density;
+            var topSize = (mainDisplayInfo.Height * _topScale) / 2 / mainDisplayInfo.Density;
+            var leftSize = (mainDisplayInfo.Width * _leftScale) / 2 / mainDisplayInfo.Density;
+            var rightSize = (mainDisplayInfo.Width * _rightScale) / 2 / mainDisplayInfo.Density;
 
             Padding = new Thickness(leftSize, topSize, rightSize, bottomSize);
         }
