@@ -414,13 +414,13 @@ namespace Favorite.BeldeRix
 			containerRegistry.RegisterForNavigation<AttributionsPage, AttributionsPageViewModel>();
 
 			// Pages of the other screens (calendar, timecards, messages, documents, pay, jobs).
-			// issue 12: calendar, availability, shifts
+			// Calendar, availability, shifts
 			containerRegistry.RegisterForNavigation<CalendarPage, CalendarPageViewModel>();
 			containerRegistry.RegisterForNavigation<TraditionalCalendarPage, TraditionalCalendarPageViewModel>();
 			containerRegistry.RegisterForNavigation<AddAvailabilityPage, AddAvailabilityPageViewModel>();
 			containerRegistry.RegisterForNavigation<AddShiftPage, AddShiftPageViewModel>();
 			containerRegistry.RegisterForNavigation<ContractSchedulesPage, ContractSchedulesPageViewModel>();
-			// issue 13: timecards
+			// Timecards
 			containerRegistry.RegisterForNavigation<EditTimecardPage, EditTimecardPageViewModel>();
 			containerRegistry.RegisterForNavigation<MealBreakPage, MealBreakPageViewModel>();
 			containerRegistry.RegisterForNavigation<TimecardReviewPage, TimecardReviewPageViewModel>();
@@ -428,18 +428,18 @@ namespace Favorite.BeldeRix
 			containerRegistry.RegisterForNavigation<ProfileSignaturePage, ProfileSignaturePageViewModel>();
 			containerRegistry.RegisterForNavigation<RequestTimecardApproval, RequestTimecardApprovalViewModel>();
 			containerRegistry.RegisterForNavigation<SignaturePage, SignaturePageViewModel>();
-			// issue 17: pay history, W-4, direct deposit
+			// Pay history, W-4, direct deposit
 			containerRegistry.RegisterForNavigation<PayHistoryPage, PayHistoryPageViewModel>();
 			containerRegistry.RegisterForNavigation<PayHistoryDetailPage, PayHistoryDetailPageViewModel>();
 			containerRegistry.RegisterForNavigation<FederalW4InformationPage, FederalW4InformationPageViewModel>();
 			containerRegistry.RegisterForNavigation<FederalW4InformationEditPage, FederalW4InformationEditPageViewModel>();
 			containerRegistry.RegisterForNavigation<PaymentBankingElectionPage, PaymentBankingElectionPageViewModel>();
 			containerRegistry.RegisterForNavigation<PaymentBankingElectionEditPage, PaymentBankingElectionEditPageViewModel>();
-			// issue 16: documents and credentials
+			// Documents and credentials
 			containerRegistry.RegisterForNavigation<DocumentCredential, DocumentCredentialViewModel>();
 			containerRegistry.RegisterForNavigation<DocumentDetailPage, DocumentDetailPageViewModel>();
 			containerRegistry.RegisterForNavigation<DocumentRecognitionPage, DocumentRecognitionPageViewModel>();
-			// issue 14: jobs search, matching and saved searches
+			// Jobs search, matching and saved searches
 			containerRegistry.RegisterForNavigation<AssignmentsPage, AssignmentsPageViewModel>();
 			containerRegistry.RegisterForNavigation<SearchCriteriaPage, SearchCriteriaPageViewModel>();
 			containerRegistry.RegisterForNavigation<SearchResultPage, SearchResultPageViewModel>();
@@ -450,7 +450,7 @@ namespace Favorite.BeldeRix
 			containerRegistry.RegisterForNavigation<SelectionListPage, SelectionListPageViewModel>();
 			containerRegistry.RegisterForNavigation<CitySearchPage, CitySearchPageViewModel>();
 			containerRegistry.RegisterForNavigation<ClientDetailsPopupPage, ClientDetailsPopupViewModel>();
-			// issue 15: messages and contacts
+			// Messages and contacts
 			containerRegistry.RegisterForNavigation<MessagingPage, MessagingViewModel>();
 			containerRegistry.RegisterForNavigation<MessageThreadPage, MessageThreadViewModel>();
 			containerRegistry.RegisterForNavigation<ContactsPage, ContactsViewModel>();

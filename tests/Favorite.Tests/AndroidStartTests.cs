@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Favorite.Tests
 {
-    /// <summary>The Android app (issue 9): its launcher activity, MainActivity and push messages.</summary>
+    /// <summary>The Android app: its launcher activity, MainActivity and push messages.</summary>
     [Collection(DeviceSession.Collection)]
     public class AndroidStartTests
     {

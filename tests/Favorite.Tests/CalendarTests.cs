@@ -10,7 +10,7 @@ using Location = RenviTro.Helpers.Location;
 namespace Favorite.Tests
 {
     /// <summary>
-    /// The calendar tab and what it reaches (issue 12): shifts, availability and timecard states by
+    /// The calendar tab and what it reaches: shifts, availability and timecard states by
     /// date, the month view, refresh and the scheduled-only filter; adding, editing and deleting
     /// availability; a completed shift; contract schedules; clock in and out. On the phone
     /// stand-in as a user does them, then the location rules clock-in rests on.

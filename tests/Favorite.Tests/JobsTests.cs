@@ -20,7 +20,7 @@ using Match = RenviTro.Models.Match;
 
 namespace Favorite.Tests
 {
-    /// <summary>The Jobs tab (issue 14) on the phone stand-in, as a user does it.</summary>
+    /// <summary>The Jobs tab on the phone stand-in, as a user does it.</summary>
     [Collection(DeviceSession.Collection)]
     public class JobsTests
     {

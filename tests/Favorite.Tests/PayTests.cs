@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Favorite.Tests
 {
-    /// <summary>Pay history, W-4 and direct deposit (issue 17) on the phone stand-in, as a user does it.</summary>
+    /// <summary>Pay history, W-4 and direct deposit on the phone stand-in, as a user does it.</summary>
     [Collection(DeviceSession.Collection)]
     public class PayTests
     {

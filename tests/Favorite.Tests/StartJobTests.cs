@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Favorite.Tests
 {
-    /// <summary>The jobs around the start path (issue 11), on the phone stand-in as a user does them.</summary>
+    /// <summary>The jobs around the start path, on the phone stand-in as a user does them.</summary>
     [Collection(DeviceSession.Collection)]
     public class StartJobTests
     {

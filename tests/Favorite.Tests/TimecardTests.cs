@@ -13,7 +13,7 @@ using Xunit;
 namespace Favorite.Tests
 {
     /// <summary>
-    /// Timecards (issue 13): editing the activities, meal and rest breaks, review, disclosure, the
+    /// Timecards: editing the activities, meal and rest breaks, review, disclosure, the
     /// employee's and the supervisor's signatures and the submit, on the phone stand-in as a user
     /// does them; then the rules those screens rest on, through the app's own classes.
     /// </summary>
