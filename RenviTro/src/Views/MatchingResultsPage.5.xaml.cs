@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace RenviTro.Views
-{
-    public partial class MatchingResultsPage : ContentPage
-    {
-    }
-}
