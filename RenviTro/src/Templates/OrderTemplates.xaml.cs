@@ -80,7 +80,7 @@ public partial class OrderTemplates : ResourceDictionary
 
     private object CreatePerDiemOrderCell()
     {
-        return new lc { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
+        return new PerDiemOrderCellTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
     }
 
     /// <summary>
@@ -241,7 +241,7 @@ public partial class OrderTemplates : ResourceDictionary
         return Application.Current.Resources[key];
     }
 
-    private sealed partial class lc {
+    private sealed partial class PerDiemOrderCellTemplate {
         
         /// <summary>
         /// Values passed down from parent elements while the templates are built.

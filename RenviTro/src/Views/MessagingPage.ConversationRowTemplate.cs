@@ -17,7 +17,7 @@ namespace RenviTro.Views
 {
 	public partial class MessagingPage : ContentPage
 	{
-		private sealed partial class gz
+		private sealed partial class ConversationRowTemplate
 		{
 			internal object[] parentValues;
 

@@ -691,7 +691,7 @@ namespace RenviTro.Views
                 return cell;
             });
 
-            list.ItemTemplate = new DataTemplate(new gz { parentValues = new object[] { this } }.LoadDataTemplate);
+            list.ItemTemplate = new DataTemplate(new ConversationRowTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
             messageContainer.Children.Add(list);
 
