@@ -129,7 +129,7 @@ namespace RenviTro.Repositories
                     // Each branch reads a differently named collection from the response:
                     // PerDiemSavedSearches, ContractSavedSearches or DirectHireSavedSearches. All
                     // three are mapped through a SearchFilter constructor.
-                    if (OrderTypeId == 1)
+                    if (OrderTypeId == (int)OrderTypeEnum.PerDiem)
                     {
                         var apiResult = await ProfileService.PerDiemSavedSearchGetterAsync(savedSearchId);
 
@@ -143,7 +143,7 @@ namespace RenviTro.Repositories
                             results.Status = RepositoryResultStatus.Success;
                         }
                     }
-                    else if (OrderTypeId == 2)
+                    else if (OrderTypeId == (int)OrderTypeEnum.Contract)
                     {
                         var apiResult = await ProfileService.ContractSavedSearchGetterAsync(savedSearchId);
 
@@ -160,7 +160,7 @@ namespace RenviTro.Repositories
                             results.Status = RepositoryResultStatus.Success;
                         }
                     }
-                    else if (OrderTypeId == 3)
+                    else if (OrderTypeId == (int)OrderTypeEnum.DirectHire)
                     {
                         var apiResult = await ProfileService.DirectHireSavedSearchGetterAsync(savedSearchId);
 

@@ -115,7 +115,7 @@ namespace RenviTro.Views
 
                 // OrderTypeId 1 gets the "booked" wording; every other value gets the "submitted"
                 // wording.
-                if (SearchParameters.OrderTypeId == 1)
+                if (SearchParameters.OrderTypeId == (int)OrderTypeEnum.PerDiem)
                 {
                     MatchSuccessMessage = "The following shifts have been booked:";
                     MatchFailureMessage = "The following shifts have not been booked:";

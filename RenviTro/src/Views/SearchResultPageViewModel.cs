@@ -348,7 +348,7 @@ namespace RenviTro.Views
 
                 // Sorting is offered only for OrderTypeId 1 searches, and never on the
                 // availability page.
-                IsSortVisible = SearchParameters.OrderTypeId == 1 && !isAvailabilityResultPage ? true : false;
+                IsSortVisible = SearchParameters.OrderTypeId == (int)OrderTypeEnum.PerDiem && !isAvailabilityResultPage ? true : false;
                 ShowEmptyState = false;
 
                 showAvailabilityInGroupHeader = SearchParameters.AvailabilityRequired;
@@ -385,10 +385,10 @@ namespace RenviTro.Views
             if (match.OrderTypeId == 0)
                 return;
             match.IsSelected = !match.IsSelected;
-            // Clash clearing runs only when a match is selected, and only in OrderTypeId 1
+            // Clash clearing runs only when a match is selected, and only in per diem
             // searches. Deselecting never changes other rows. The tapped match itself stays
             // selected because it shares its own OrderId.
-            if (match.IsSelected && searchParameters.OrderTypeId == 1)
+            if (match.IsSelected && searchParameters.OrderTypeId == (int)OrderTypeEnum.PerDiem)
             {
                 var conflictingMatches = GroupedMatches.SelectMany((g) => g.Where((m) => m.IsSelected && MatchesAreConflicting(match, m)));
                 foreach (Match conflictingMatch in conflictingMatches)
@@ -513,7 +513,7 @@ namespace RenviTro.Views
 
             // At most 10 selected matches of OrderTypeId 2 or 3 may be sent. OrderTypeId 1 matches
             // are not counted. Eleven such selections show the warning and nothing is sent.
-            if (selectedMatches.Sum(g => g.Count(m => m.IsSelected && m.OrderTypeId != null && (m.OrderTypeId == 2 || m.OrderTypeId == 3))) > 10)
+            if (selectedMatches.Sum(g => g.Count(m => m.IsSelected && m.OrderTypeId != null && (m.OrderTypeId == (int)OrderTypeEnum.Contract || m.OrderTypeId == (int)OrderTypeEnum.DirectHire))) > 10)
             {
                 var WarningMessage = "You have exceeded the number of orders you can propose yourself to. Please remove yourself from orders to proceed.";
                 await DialogService.AlertAsync(WarningMessage);
