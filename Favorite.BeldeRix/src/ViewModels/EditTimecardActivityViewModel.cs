@@ -87,7 +87,7 @@ namespace Favorite.BeldeRix.ViewModels
         {
             if (ShowMealOptions == previousMealOptionsVisibility)
                 return;
-            MealDuration = ShowMealOptions ? $"{30}m" : "0m";
+            MealDuration = ShowMealOptions ? $"{RenviTro.Constants.DefaultMealLength}m" : "0m";
             RaisePropertyChanged(nameof(ShowMealOptions));
         }
 

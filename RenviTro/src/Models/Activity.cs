@@ -63,7 +63,7 @@ namespace RenviTro.Models
             MealLength = ((StartDateTimeDisplay.HasValue 
                           && EndDateTimeDisplay.HasValue
                           && EndDateTimeDisplay.Value - StartDateTimeDisplay.Value >= TimeSpan.FromHours(4))
-                          ? 30 : 0);
+                          ? Constants.DefaultMealLength : 0);
             ClockIn = schedule.ClockIn;
             ClockInDistance = schedule.ClockInDistance;
         }
