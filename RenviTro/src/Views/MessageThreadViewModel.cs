@@ -572,6 +572,8 @@ namespace RenviTro.Views
         /// </summary>
         private async void ToggleViewArchivedMessages()
         {
+            // Skips the toggle while another load is running so two requests cannot race on
+            // _offset and Messages.
             if (_loadingMessages)
             {
                 return;
@@ -579,20 +581,15 @@ namespace RenviTro.Views
 
             try
             {
-                // Skips the toggle while another load is running so two requests cannot race on
-                // _offset and Messages.
-                if (!_loadingMessages)
-                {
-                    _loadingMessages = true;
-                    ShowArchivedMessages = !ShowArchivedMessages;
+                _loadingMessages = true;
+                ShowArchivedMessages = !ShowArchivedMessages;
 
-                    _offset = 0;
-                    await RunTaskWithProgressDialog(LoadMessagesForThreadAsync, $"Loading {(ShowArchivedMessages ? "Archived " : string.Empty)}Messages");
+                _offset = 0;
+                await RunTaskWithProgressDialog(LoadMessagesForThreadAsync, $"Loading {(ShowArchivedMessages ? "Archived " : string.Empty)}Messages");
 
-                    // Re-enabled after the load, so scrolling is allowed even if the first page
-                    // was short; a further page load then finds no more and turns it off again.
-                    EnableInfiniteScroll = true;
-                }
+                // Re-enabled after the load, so scrolling is allowed even if the first page
+                // was short; a further page load then finds no more and turns it off again.
+                EnableInfiniteScroll = true;
             }
             catch (Exception ex)
             {
@@ -615,17 +612,14 @@ namespace RenviTro.Views
 
             try
             {
-                if (EnableInfiniteScroll && !_loadingMessages)
+                _loadingMessages = true;
+                // Advances by a full page before loading; ArchiveMessage and SendMessage
+                // adjust _offset by one to keep it aligned.
+                _offset += _limit;
+                var result = await LoadMessagesForThreadAsync();
+                if (!result.Success)
                 {
-                    _loadingMessages = true;
-                    // Advances by a full page before loading; ArchiveMessage and SendMessage
-                    // adjust _offset by one to keep it aligned.
-                    _offset += _limit;
-                    var result = await LoadMessagesForThreadAsync();
-                    if (!result.Success)
-                    {
-                        _offset -= _limit;
-                    }
+                    _offset -= _limit;
                 }
             }
             catch (Exception ex)
@@ -649,15 +643,12 @@ namespace RenviTro.Views
 
             try
             {
-                if (!_loadingMessages)
-                {
-                    _loadingMessages = true;
-                    // Offset 0 makes LoadMessagesForThreadAsync replace the whole list with the
-                    // newest page.
-                    _offset = 0; //Reset the offset, in the event of new messages, they will be retrieved when loading page 1.
-                    await RunTaskWithProgressDialog(LoadMessagesForThreadAsync, "Refreshing Messages");
-                    EnableInfiniteScroll = true;
-                }
+                _loadingMessages = true;
+                // Offset 0 makes LoadMessagesForThreadAsync replace the whole list with the
+                // newest page.
+                _offset = 0; //Reset the offset, in the event of new messages, they will be retrieved when loading page 1.
+                await RunTaskWithProgressDialog(LoadMessagesForThreadAsync, "Refreshing Messages");
+                EnableInfiniteScroll = true;
             }
             catch (Exception ex)
             {
