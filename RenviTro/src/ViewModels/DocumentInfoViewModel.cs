@@ -98,14 +98,14 @@ namespace RenviTro.ViewModels
             SubCategory = subCategory;
         }
 
-        public void AddNewDocumnet(IDocumnet newDoc, bool needRefresh = true)
+        public void AddNewDocumnet(IDocumnet newDoc)
         {
             // The add is marshalled to the main thread because callers run on Task.Run and the
             // collection is bound to the UI.
             Device.BeginInvokeOnMainThread(() =>
             {
                 OrginalItems.Add(newDoc);
-                if (needRefresh) { RefreshDisplaySource(); }
+                RefreshDisplaySource();
                 
             });
         }
