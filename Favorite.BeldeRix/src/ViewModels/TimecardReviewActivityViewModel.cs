@@ -171,7 +171,7 @@ namespace Favorite.BeldeRix.ViewModels
             }
         }
 
-        public string ClockInTime => Activity.ClockIn.HasValue ? Activity.ClockIn.Value.ToString("t") : "N/A";
+        public string ClockInTime => Activity.ClockIn.HasValue ? Activity.ClockIn.Value.ToLocalTime().ToString("t") : "N/A";
         public string ClockInDistance => Activity.ClockInDistance.HasValue ? $"{Activity.ClockInDistance.Value:N2} miles" : "N/A";
 
         public ICommand OpenMapCommand { get; set; }
