@@ -276,6 +276,21 @@ namespace Favorite.Tests
         }
 
         [Fact]
+        public void ClockedOutShiftWithoutATimecardIsNotOfferedClockOut()
+        {
+            var start = DateTime.Now.AddHours(-2);
+            using var phone = SignedIn(store =>
+            {
+                var shift = store.Find("Schedules", "ScheduleId", 5111);
+                shift["Start"] = Store.Local(start);
+                shift["ClockIn"] = Store.Utc(start.AddMinutes(5));
+                shift["ClockOut"] = Store.Utc(start.AddMinutes(90));
+            });
+
+            Assert.DoesNotContain("Clocked In", Row(phone.Screen, start.Date));
+        }
+
+        [Fact]
         public void DistanceIsInMilesAndNeedsBothPoints()
         {
             // One thousandth of a degree of latitude is about 0.069 miles.

@@ -48,5 +48,22 @@ namespace Favorite.Tests
             Assert.DoesNotContain(kept, s => s.FirstName == "Sup1");
             Assert.Single(kept, s => s.FirstName.Equals("Sup6", StringComparison.OrdinalIgnoreCase));
         }
+
+        [Fact]
+        public async Task TimecardIsSavedIntoTheCachedListAndReplacesItsScheduleCopy()
+        {
+            using var device = new TestDevice();
+            var cache = new CachedDataService(device, new ErrorService(device));
+
+            Assert.Null(await cache.GetTimecardAsync(41));
+            var first = await cache.SaveTimecardAsync(new Timecard { ScheduleId = 41, Classification = "RN" });
+            var second = await cache.SaveTimecardAsync(new Timecard { ScheduleId = 41, Classification = "LPN" });
+            await cache.SaveTimecardAsync(new Timecard { ScheduleId = 42 });
+
+            Assert.NotNull(first);
+            Assert.NotNull(second);
+            Assert.Equal("LPN", (await cache.GetTimecardAsync(41)).Classification);
+            Assert.Equal(2, (await cache.GetTimecardsAsync()).Count);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Prism.Events;
 using RenviTro.Dtos;
@@ -23,12 +24,15 @@ namespace Favorite.Tests
             public ScriptedNetwork Network { get; } = new ScriptedNetwork();
             public OptionSettingRepository OptionSettings { get; }
             public ProfileRepository Profile { get; }
+            public TimecardRepository Timecards { get; }
+            public ScheduleRepository Schedules { get; }
+            public CachedDataService Cache { get; }
 
             public App()
             {
                 ApiEndpointInfo.Init(new TestConfiguration("http://staffing.test/"));
                 var errorService = new ErrorService(Device);
-                var cache = new CachedDataService(Device, errorService);
+                var cache = Cache = new CachedDataService(Device, errorService);
                 var localProfile = new LocalProfileService(new SettingsService());
                 var metadata = new MetadataBuilderService(new TestConfiguration("http://staffing.test/"), new DeviceInfoService());
                 var events = new TestEvents();
@@ -36,6 +40,11 @@ namespace Favorite.Tests
                     new OptionSettingService(Network, localProfile, errorService, metadata, events), cache, new ConnectivityService(), errorService);
                 Profile = new ProfileRepository(
                     new ProfileService(Network, localProfile, errorService, metadata, events), new ConnectivityService(), errorService, cache);
+                Timecards = new TimecardRepository(
+                    new ConnectivityService(), new TimecardService(Network, localProfile, errorService, metadata, events), cache, errorService);
+                Schedules = new ScheduleRepository(new ScheduleService(Network, localProfile, errorService, metadata, events),
+                    new ClockInService(Network, localProfile, errorService, metadata, events), new ClockOutService(Network, localProfile, errorService, metadata, events),
+                    new ConnectivityService(), errorService, cache);
             }
 
             public void Dispose() => Device.Dispose();
@@ -95,6 +104,24 @@ namespace Favorite.Tests
             Assert.Equal(RenviTro.Properties.Resource.NetworkErrorMessage, result.ErrorMsg);
             Assert.False(string.IsNullOrWhiteSpace(result.ErrorMsg));
             Assert.Equal(0, app.Network.Requests);
+        }
+
+        [Fact]
+        public async Task UploadThatGetsNoReplyStaysPendingForTheNextSync()
+        {
+            using var app = new App();
+            app.Network.Reply = request => request.Method == HttpMethod.Get
+                ? ScriptedNetwork.Json(HttpStatusCode.OK, "{\"Data\":{\"TimecardsCount\":0,\"Timecards\":[]}}")
+                : throw new HttpRequestException("Connection reset by peer");
+            var timecard = new PendingTimecard { ScheduleId = 5111, IsComplete = true, Supervisor = new SupervisorInfo { FirstName = "Dana", LastName = "Whitfield" } };
+
+            var submitted = await app.Timecards.SubmitTimecardAsync(timecard);
+            var clockedIn = await app.Schedules.SubmitClockInAsync(new PendingClockIn { AvailabilityId = 5111, ClockIn = System.DateTime.UtcNow });
+
+            Assert.Equal(RepositoryResultStatus.Cached, submitted.Status);
+            Assert.Single((await app.Timecards.GetPendingTimecards()).Data, t => t.ScheduleId == 5111);
+            Assert.Equal(RepositoryResultStatus.Cached, clockedIn.Status);
+            Assert.Single((await app.Cache.GetPendingClockInsAsync()).Data, c => c.AvailabilityId == 5111);
         }
     }
 }

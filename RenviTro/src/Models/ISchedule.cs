@@ -41,5 +41,6 @@ namespace RenviTro.Models
         decimal? MainAccountNumber { get; set; }
         DateTime? ClockIn { get; set; }
         decimal? ClockInDistance { get; set; }
+        DateTime? ClockOut { get; set; }
     }
 }

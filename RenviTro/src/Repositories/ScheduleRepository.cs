@@ -556,8 +556,8 @@ namespace RenviTro.Repositories
                         results.ErrorMsg = uploadResult?.ErrorMsg;
                         continue;
                     }
-                    // Cached covers no connection, BadRequest and Unauthorized. The entry stays in
-                    // the queue and is sent again on a later synchronize.
+                    // Cached covers no connection, no response, BadRequest and Unauthorized. The
+                    // entry stays in the queue and is sent again on a later synchronize.
                     if (uploadResult.Status == RepositoryResultStatus.Cached)
                     {
                         results.Data = SyncResult.Offline;
@@ -659,10 +659,10 @@ namespace RenviTro.Repositories
                         throw new Exception("Error submitting ClockIn, response from ClockInService.CreateClockIn was null.");
                     }
 
-                    // BadRequest and Unauthorized map to Cached, so the entry is kept for a later
-                    // retry rather than dropped. Any other response counts as success only when
-                    // Data is true.
-                    results.Status = apiResult.StatusCode == HttpStatusCode.BadRequest || apiResult.StatusCode == HttpStatusCode.Unauthorized ?
+                    // BadRequest, Unauthorized and no response (status 0: the request failed on the
+                    // network) map to Cached, so the entry is kept for a later retry rather than
+                    // dropped. Any other response counts as success only when Data is true.
+                    results.Status = apiResult.StatusCode == HttpStatusCode.BadRequest || apiResult.StatusCode == HttpStatusCode.Unauthorized || apiResult.StatusCode == 0 ?
                                                             RepositoryResultStatus.Cached : apiResult.Data ? RepositoryResultStatus.Success : RepositoryResultStatus.Failure;
                     if (results.Status == RepositoryResultStatus.Failure)
                     {
@@ -706,10 +706,10 @@ namespace RenviTro.Repositories
                         throw new Exception("Error submitting ClockOut, response from ClockOutService.CreateClockOut was null.");
                     }
 
-                    // BadRequest and Unauthorized map to Cached, so the entry is kept for a later
-                    // retry rather than dropped. Any other response counts as success only when
-                    // Data is true.
-                    results.Status = apiResult.StatusCode == HttpStatusCode.BadRequest || apiResult.StatusCode == HttpStatusCode.Unauthorized ?
+                    // BadRequest, Unauthorized and no response (status 0: the request failed on the
+                    // network) map to Cached, so the entry is kept for a later retry rather than
+                    // dropped. Any other response counts as success only when Data is true.
+                    results.Status = apiResult.StatusCode == HttpStatusCode.BadRequest || apiResult.StatusCode == HttpStatusCode.Unauthorized || apiResult.StatusCode == 0 ?
                                                             RepositoryResultStatus.Cached : apiResult.Data ? RepositoryResultStatus.Success : RepositoryResultStatus.Failure;
 
                     if (results.Status == RepositoryResultStatus.Failure)

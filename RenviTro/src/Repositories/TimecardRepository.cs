@@ -409,8 +409,8 @@ namespace RenviTro.Repositories
                         continue;
                     }
 
-                    // A Cached upload, such as a 400 or 401 reply or no connection, stays in the
-                    // cache to be retried.
+                    // A Cached upload, such as a 400 or 401 reply, no reply or no connection, stays
+                    // in the cache to be retried.
                     if (result.Status == RepositoryResultStatus.Cached)
                     {
                         syncResults.Data = SyncResult.Offline;
@@ -462,8 +462,9 @@ namespace RenviTro.Repositories
 
                     // Since the server returns 400 when it can't save (which is what we want to use for the CreateTimecard API in practice)
                     // then we need to check that specific scenario.
-                    // A 400 or 401 response is cached; any other response without a ProfileTimeEntryId is a failure.
-                    results.Status = (createTimecardResults.StatusCode == System.Net.HttpStatusCode.BadRequest || createTimecardResults.StatusCode == System.Net.HttpStatusCode.Unauthorized) 
+                    // A 400 or 401 response, or none at all (status 0: the request failed on the network), is
+                    // cached; any other response without a ProfileTimeEntryId is a failure.
+                    results.Status = (createTimecardResults.StatusCode == System.Net.HttpStatusCode.BadRequest || createTimecardResults.StatusCode == System.Net.HttpStatusCode.Unauthorized || createTimecardResults.StatusCode == 0) 
                         ? RepositoryResultStatus.Cached
                         : (createTimecardResults.Data != null && createTimecardResults.Data.ProfileTimeEntryID > 0) ? RepositoryResultStatus.Success : RepositoryResultStatus.Failure;
 

@@ -65,22 +65,22 @@ namespace RenviTro.Services
         public async Task<Timecard> GetTimecardAsync(int scheduleId)
         {
             var cachedSchedule = await GetTimecardsAsync();
-            return cachedSchedule.FirstOrDefault(t => t.ScheduleId == scheduleId);
+            return cachedSchedule?.FirstOrDefault(t => t.ScheduleId == scheduleId);
         }
 
         public async Task<Timecard> SaveTimecardAsync(Timecard timecard)
         {
-            var existingTimecard = await GetTimecardAsync(timecard.ScheduleId);
+            var timecards = await GetTimecardsAsync() ?? new List<Timecard>();
+            var existingTimecard = timecards.FirstOrDefault(t => t.ScheduleId == timecard.ScheduleId);
 
             if (existingTimecard != null)
             {
-                if (await Database.DeleteAsync(existingTimecard) != 0)
-                {
-                    return null;
-                };
+                timecards.Remove(existingTimecard);
             }
 
-            if (await Database.InsertAsync(timecard) != 0)
+            timecards.Add(timecard);
+
+            if (!await UpdateTimecardCacheAsync(timecards))
             {
                 return null;
             };

@@ -87,6 +87,7 @@ namespace RenviTro.ViewModels
             WorksiteAllowsTimecard = worksite != null && !worksite.AltTimecardFlag;
             WorksiteAllowsClockInOut = worksite?.EnableClockInOut == true;
             isClockedIn = schedule.ClockIn.HasValue;
+            isClockedOut = schedule.ClockOut.HasValue;
             TimecardReceivedDateTime = schedule.TimecardReceivedDateTime;
             WorksiteId = schedule.WorksiteId;
             IsUnsubmittedTimecard = isUnsubmittedTimecard;
