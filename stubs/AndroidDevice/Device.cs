@@ -202,9 +202,10 @@ namespace AndroidDevice
             var lastChange = TimeSpan.Zero;
             var lastRender = TimeSpan.FromDays(-1);
             string lastOwner = shownOwner;
-            while (true)
+            // Checked after each message, so a screen that stands only between two (a splash
+            // whose startup work starts the next activity at once) is still seen.
+            void Observe()
             {
-                Pump();
                 var owner = ScreenBuilder.Owner(out string ownerTitle);
                 if (owner != null && owner != lastOwner)
                 {
@@ -212,6 +213,11 @@ namespace AndroidDevice
                     lastOwner = owner;
                     lastChange = clock.Elapsed;
                 }
+            }
+            while (true)
+            {
+                Pump(Observe);
+                Observe();
                 if (Network.InFlight > 0 || ScreenBuilder.IsLoading || (until != null && !until()))
                     lastChange = clock.Elapsed;
                 if (clock.Elapsed - lastRender >= TimeSpan.FromMilliseconds(50))
@@ -250,14 +256,14 @@ namespace AndroidDevice
 
         /// <summary>Runs the due messages of the main looper; an exception from one is the app
         /// crashing, kept and shown on the next screen. True if any message ran.</summary>
-        bool Pump()
+        bool Pump(Action afterEach = null)
         {
             bool ran = false;
             while (true)
             {
                 try
                 {
-                    return Looper.MainLooper.RunPending() > 0 || ran;
+                    return Looper.MainLooper.RunPending(afterEach) > 0 || ran;
                 }
                 catch (Exception e)
                 {

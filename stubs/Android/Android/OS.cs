@@ -126,7 +126,7 @@ namespace Android.OS
         }
 
         /// <summary>Runs every message that is due now, in order; returns how many ran.</summary>
-        public int RunPending()
+        public int RunPending(Action afterEach = null)
         {
             Bind();
             int count = 0;
@@ -134,6 +134,7 @@ namespace Android.OS
             {
                 count++;
                 action();
+                afterEach?.Invoke();
             }
             return count;
         }
